@@ -9,4 +9,6 @@ public abstract class PerformanceSettings : MonoBehaviour {
 	public abstract void DecreaseQuality();
 	public abstract void IncreaseQuality();
 	protected int currentSetting;
+
+	public int CurrentSetting {get {return currentSetting;}}
 }

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// in play mode.
 /// </summary>
 [ExecuteInEditMode]
-public class MeshGuiItem : MonoBehaviour
+public class GuiItem : MonoBehaviour
 {
 
 	
@@ -52,7 +52,7 @@ public class MeshGuiItem : MonoBehaviour
 	bool within;
 	[HideInInspector]
 	public static Vector3 mouse;
-	public static MeshGuiItem currentlyOver;
+	public static GuiItem currentlyOver;
 	public bool includeForCurrentlyOver = true;
 	public string keyPress = string.Empty;
 	
@@ -239,6 +239,13 @@ public class MeshGuiItem : MonoBehaviour
 	public void ResetTexture()
 	{
 		texture = originalTexture;
+	}
+	/// <summary>
+	/// Also becomes the texture the item returns to when the pointer leaves it.
+	/// </summary>
+	public void SetTexture(string name)
+	{
+		texture = originalTexture = Texture(name);
 	}
 	/// <summary>
 	/// Recomputes the on-screen rect, the rotation matrix and the ortho quad from the transform and

@@ -1,0 +1,64 @@
+// Stand-in for the game engine's animation curves (not the engine's code): keys evaluated as cubic Hermite segments.
+using System;
+
+namespace UnityEngine
+{
+	public struct Keyframe
+	{
+		public float time, value, inTangent, outTangent;
+		public Keyframe(float time, float value) : this(time, value, 0, 0) { }
+		public Keyframe(float time, float value, float inTangent, float outTangent)
+		{ this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+	}
+
+	[Serializable]
+	public class AnimationCurve
+	{
+		Keyframe[] k = new Keyframe[0];
+		public AnimationCurve() { }
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+		public Keyframe[] keys
+		{
+			get => (Keyframe[])k.Clone();
+			set { k = value == null ? new Keyframe[0] : (Keyframe[])value.Clone(); Array.Sort(k, (a, b) => a.time.CompareTo(b.time)); }
+		}
+		public int length => k.Length;
+		public Keyframe this[int i] => k[i];
+		// The new key gets the slope between its neighbours (one-sided at an end).
+		public int AddKey(float time, float value)
+		{
+			int i = AddKey(new Keyframe(time, value));
+			if (i < 0 || k.Length < 2) return i;
+			Keyframe a = k[Math.Max(i - 1, 0)], b = k[Math.Min(i + 1, k.Length - 1)];
+			k[i].inTangent = k[i].outTangent = (b.value - a.value) / (b.time - a.time);
+			return i;
+		}
+		// Returns the new key's index, or -1 when a key already sits at that time.
+		public int AddKey(Keyframe key)
+		{
+			if (Array.Exists(k, e => e.time == key.time)) return -1;
+			int i = 0;
+			while (i < k.Length && k[i].time < key.time) i++;
+			var l = new System.Collections.Generic.List<Keyframe>(k);
+			l.Insert(i, key);
+			k = l.ToArray();
+			return i;
+		}
+		// Outside the keys the curve holds the first/last value; between two keys it is the Hermite cubic through
+		// their values with the left key's outTangent and the right key's inTangent (slopes per unit time).
+		public float Evaluate(float time)
+		{
+			if (k.Length == 0) return 0;
+			if (time <= k[0].time) return k[0].value;
+			if (time >= k[k.Length - 1].time) return k[k.Length - 1].value;
+			int i = 1;
+			while (k[i].time < time) i++;
+			Keyframe a = k[i - 1], b = k[i];
+			float dt = b.time - a.time;
+			if (dt <= 0 || float.IsInfinity(a.outTangent) || float.IsInfinity(b.inTangent)) return a.value;
+			float s = (time - a.time) / dt, s2 = s * s, s3 = s2 * s;
+			return (2 * s3 - 3 * s2 + 1) * a.value + (s3 - 2 * s2 + s) * dt * a.outTangent
+				+ (-2 * s3 + 3 * s2) * b.value + (s3 - s2) * dt * b.inTangent;
+		}
+	}
+}

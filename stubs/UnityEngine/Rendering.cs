@@ -1,0 +1,476 @@
+// Stand-in for the engine's rendering types (not the engine's code): nothing is drawn; cameras, meshes, bounds and settings are computed.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum LightType { Spot, Directional, Point }
+	public enum LightShadows { None, Hard, Soft }
+	public enum QualityLevel { Fastest, Fast, Simple, Good, Beautiful, Fantastic }
+	public enum LightmapsMode { Single, Dual, Directional }
+
+	public class Camera : Behaviour
+	{
+		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
+		public bool orthographic;
+		public int cullingMask = -1;
+		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
+		public Rect rect = new Rect(0, 0, 1, 1);
+		public RenderTexture targetTexture;
+		float fixedAspect;
+
+		public bool isOrthoGraphic { get { return orthographic; } set { orthographic = value; } }
+
+		public Rect pixelRect
+		{
+			get
+			{
+				float w = targetTexture != null ? targetTexture.width : Screen.width, h = targetTexture != null ? targetTexture.height : Screen.height;
+				return new Rect(rect.x * w, rect.y * h, rect.width * w, rect.height * h);
+			}
+		}
+
+		public float aspect
+		{
+			get { Rect p = pixelRect; return fixedAspect > 0 ? fixedAspect : p.height > 0 ? p.width / p.height : 1f; }
+			set { fixedAspect = value; }
+		}
+
+		public static Camera main
+		{
+			get
+			{
+				foreach (Object o in FindObjectsOfType(typeof(Camera)))
+				{
+					var c = (Camera)o;
+					if (c.enabled && c.gameObject.active && c.gameObject.tag == "MainCamera") return c;
+				}
+				return null;
+			}
+		}
+		public static Camera mainCamera { get { return main; } }
+
+		public void Render()
+		{
+			if (targetTexture != null && (clearFlags == CameraClearFlags.SolidColor || clearFlags == CameraClearFlags.Skybox))
+				Array.Fill(targetTexture.Pixels, backgroundColor);
+		}
+
+		Vector3 ScreenToLocal(Vector3 s, float z)
+		{
+			Rect p = pixelRect;
+			float nx = (s.x - p.x) / p.width * 2 - 1, ny = (s.y - p.y) / p.height * 2 - 1;
+			if (orthographic) return new Vector3(nx * orthographicSize * aspect, ny * orthographicSize, z);
+			float t = MathF.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			return new Vector3(nx * t * aspect * z, ny * t * z, z);
+		}
+
+		public Ray ScreenPointToRay(Vector3 position)
+		{
+			Vector3 o = ScreenToLocal(position, nearClipPlane);
+			return new Ray(transform.position + transform.TransformDirection(o), transform.TransformDirection(orthographic ? Vector3.forward : o));
+		}
+
+		public Vector3 ScreenToWorldPoint(Vector3 position)
+		{
+			return transform.position + transform.TransformDirection(ScreenToLocal(position, position.z));
+		}
+
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			Vector3 l = transform.InverseTransformDirection(position - transform.position);
+			Rect p = pixelRect;
+			float sx, sy;
+			if (orthographic) { sx = l.x / (orthographicSize * aspect); sy = l.y / orthographicSize; }
+			else
+			{
+				float t = MathF.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+				sx = l.x / (l.z * t * aspect); sy = l.y / (l.z * t);
+			}
+			return new Vector3(p.x + (sx + 1) * 0.5f * p.width, p.y + (sy + 1) * 0.5f * p.height, l.z);
+		}
+	}
+
+	public class Light : Behaviour
+	{
+		public LightType type = LightType.Point;
+		public Color color = Color.white;
+		public float intensity = 1f;
+		public LightShadows shadows;
+	}
+
+	public class Skybox : Behaviour
+	{
+		public Material material;
+	}
+
+	public class Shader : Object
+	{
+		static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
+		public static Shader Find(string name)
+		{
+			Shader s;
+			if (!found.TryGetValue(name, out s)) found[name] = s = new Shader { name = name };
+			return s;
+		}
+	}
+
+	public class Material : Object
+	{
+		public Shader shader;
+		public Color color = Color.white;
+		public Texture mainTexture;
+		public Material() { }
+		public Material(Shader shader) { this.shader = shader; name = ""; }
+		public Material(Material source)
+		{
+			name = source.name; shader = source.shader; color = source.color; mainTexture = source.mainTexture;
+		}
+	}
+
+	public class Texture : Object
+	{
+		public int width, height;
+		Color[] px;
+		internal Color[] Pixels { get { return px ?? (px = new Color[width * height]); } }
+
+		internal Color Pixel(int x, int y)
+		{
+			return Pixels[Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1)];
+		}
+	}
+
+	public class Texture2D : Texture
+	{
+		public TextureFormat format;
+		public int mipmapCount = 1;
+
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		{
+			this.width = width; this.height = height; this.format = format;
+			if (mipmap) for (int s = Math.Max(width, height); s > 1; s >>= 1) mipmapCount++;
+		}
+
+		public Color GetPixel(int x, int y) { return Pixel(x, y); }
+		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) Pixels[y * width + x] = c; }
+		public void SetPixels(Color[] colors) { Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length)); }
+		public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
+		public void Apply() { }
+
+		// A pixel of mip level m is the average of the 2^m x 2^m block of base pixels under it.
+		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight, int miplevel)
+		{
+			int s = 1 << miplevel;
+			var result = new Color[blockWidth * blockHeight];
+			for (int j = 0; j < blockHeight; j++)
+				for (int i = 0; i < blockWidth; i++)
+				{
+					float r = 0, g = 0, b = 0, a = 0; int n = 0;
+					for (int yy = (y + j) * s; yy < Math.Min((y + j + 1) * s, height); yy++)
+						for (int xx = (x + i) * s; xx < Math.Min((x + i + 1) * s, width); xx++)
+						{
+							Color c = Pixels[yy * width + xx];
+							r += c.r; g += c.g; b += c.b; a += c.a; n++;
+						}
+					result[j * blockWidth + i] = n > 0 ? new Color(r / n, g / n, b / n, a / n) : new Color(0, 0, 0, 0);
+				}
+			return result;
+		}
+
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+			RenderTexture from = RenderTexture.active;
+			for (int j = 0; j < (int)source.height; j++)
+				for (int i = 0; i < (int)source.width; i++)
+					SetPixel(destX + i, destY + j, from != null ? from.Pixel((int)source.x + i, (int)source.y + j) : Color.black);
+		}
+	}
+
+	public class RenderTexture : Texture
+	{
+		public static RenderTexture active;
+		public int depth;
+		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
+	}
+
+	public class Mesh : Object
+	{
+		Vector3[] v = new Vector3[0], n = new Vector3[0];
+		Vector2[] t = new Vector2[0];
+		Color[] c = new Color[0];
+		List<int[]> subs = new List<int[]> { new int[0] };
+		public Bounds bounds;
+
+		static T[] Copy<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
+		public Vector3[] vertices { get { return Copy(v); } set { v = Copy(value); } }
+		public Vector3[] normals { get { return Copy(n); } set { n = Copy(value); } }
+		public Vector2[] uv { get { return Copy(t); } set { t = Copy(value); } }
+		public Color[] colors { get { return Copy(c); } set { c = Copy(value); } }
+		public int vertexCount { get { return v.Length; } }
+
+		public int subMeshCount
+		{
+			get { return subs.Count; }
+			set
+			{
+				while (subs.Count < value) subs.Add(new int[0]);
+				if (value > 0 && subs.Count > value) subs.RemoveRange(value, subs.Count - value);
+			}
+		}
+
+		public int[] triangles
+		{
+			get { var all = new List<int>(); foreach (int[] s in subs) all.AddRange(s); return all.ToArray(); }
+			set { subs = new List<int[]> { Copy(value) }; RecalculateBounds(); }
+		}
+		public int[] GetTriangles(int submesh) { return Copy(subs[submesh]); }
+		public void SetTriangles(int[] tris, int submesh) { subs[submesh] = Copy(tris); RecalculateBounds(); }
+
+		public void Clear()
+		{
+			v = new Vector3[0]; n = new Vector3[0]; t = new Vector2[0]; c = new Color[0];
+			subs = new List<int[]> { new int[0] };
+			bounds = new Bounds();
+		}
+
+		public void RecalculateBounds()
+		{
+			if (v.Length == 0) { bounds = new Bounds(); return; }
+			var b = new Bounds(v[0], Vector3.zero);
+			foreach (Vector3 p in v) b.Encapsulate(p);
+			bounds = b;
+		}
+
+		public void RecalculateNormals()
+		{
+			var sum = new Vector3[v.Length];
+			foreach (int[] s in subs)
+				for (int i = 0; i + 2 < s.Length; i += 3)
+				{
+					Vector3 f = Vector3.Cross(v[s[i + 1]] - v[s[i]], v[s[i + 2]] - v[s[i]]);
+					sum[s[i]] += f; sum[s[i + 1]] += f; sum[s[i + 2]] += f;
+				}
+			for (int i = 0; i < sum.Length; i++) sum[i] = sum[i].normalized;
+			n = sum;
+		}
+
+		internal Mesh Clone()
+		{
+			var m = new Mesh { name = name, v = Copy(v), n = Copy(n), t = Copy(t), c = Copy(c), bounds = bounds };
+			m.subs = new List<int[]>();
+			foreach (int[] s in subs) m.subs.Add(Copy(s));
+			return m;
+		}
+
+		// Unit meshes: cube +-0.5, plane 10x10 on y=0 facing up, quad 1x1 facing -z, sphere radius 0.5,
+		// cylinder radius 0.5 height 2, capsule radius 0.5 height 2; coarse, with normals and uv.
+		public static Mesh Primitive(PrimitiveType type)
+		{
+			var vs = new List<Vector3>(); var uvs = new List<Vector2>(); var tris = new List<int>(); var ns = new List<Vector3>();
+			if (type == PrimitiveType.Cube)
+				foreach (Vector3 d in new[] { Vector3.up, Vector3.down, Vector3.forward, Vector3.back, Vector3.left, Vector3.right })
+					Face(vs, uvs, tris, d * 0.5f, d, d.y != 0 ? Vector3.forward : Vector3.up, 0.5f);
+			else if (type == PrimitiveType.Plane) Face(vs, uvs, tris, Vector3.zero, Vector3.up, Vector3.forward, 5f);
+			else if (type == PrimitiveType.Quad) Face(vs, uvs, tris, Vector3.zero, Vector3.back, Vector3.up, 0.5f);
+			else
+			{
+				var rings = new List<Vector2>();
+				float off = type == PrimitiveType.Capsule ? 0.5f : 0f;
+				if (type == PrimitiveType.Cylinder)
+					foreach (float[] r in new[] { new[] { 0f, -1f }, new[] { .5f, -1f }, new[] { .5f, -1f }, new[] { .5f, 1f }, new[] { .5f, 1f }, new[] { 0f, 1f } })
+						rings.Add(new Vector2(r[0], r[1]));
+				else
+					for (int i = 0; i <= 8; i++)
+					{
+						float a = MathF.PI * i / 8 - MathF.PI / 2, r = 0.5f * MathF.Cos(a), y = 0.5f * MathF.Sin(a);
+						if (i == 4 && off > 0) { rings.Add(new Vector2(r, y - off)); rings.Add(new Vector2(r, y + off)); }
+						else rings.Add(new Vector2(r, y + (i < 4 ? -off : off)));
+					}
+				const int segs = 12;
+				for (int j = 0; j < rings.Count; j++)
+					for (int s = 0; s <= segs; s++)
+					{
+						float a = 2 * MathF.PI * s / segs;
+						Vector3 p3 = new Vector3(rings[j].x * MathF.Cos(a), rings[j].y, rings[j].x * MathF.Sin(a));
+						vs.Add(p3);
+						if (type != PrimitiveType.Cylinder) ns.Add((p3 - new Vector3(0, Math.Clamp(p3.y, -off, off), 0)).normalized);
+						else ns.Add(j < 2 ? Vector3.down : j > 3 ? Vector3.up : new Vector3(p3.x, 0, p3.z).normalized);
+						uvs.Add(new Vector2((float)s / segs, (float)j / (rings.Count - 1)));
+						if (j + 1 < rings.Count && s < segs)
+						{
+							int p = j * (segs + 1) + s, q = p + segs + 1;
+							tris.AddRange(new[] { p, q, p + 1, p + 1, q, q + 1 });
+						}
+					}
+			}
+			var m = new Mesh { name = type.ToString(), v = vs.ToArray(), t = uvs.ToArray() };
+			m.triangles = tris.ToArray();
+			if (ns.Count > 0) m.n = ns.ToArray();
+			else m.RecalculateNormals();
+			return m;
+		}
+
+		static void Face(List<Vector3> vs, List<Vector2> uvs, List<int> tris, Vector3 centre, Vector3 normal, Vector3 up, float half)
+		{
+			Vector3 side = Vector3.Cross(normal, up);
+			int b = vs.Count;
+			vs.AddRange(new[] { centre + (-side - up) * half, centre + (side - up) * half, centre + (up - side) * half, centre + (side + up) * half });
+			uvs.AddRange(new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) });
+			tris.AddRange(new[] { b, b + 2, b + 1, b + 1, b + 2, b + 3 });
+		}
+	}
+
+	public class MeshFilter : Component
+	{
+		public Mesh sharedMesh;
+		[NonSerialized] Mesh own;
+
+		public Mesh mesh
+		{
+			get
+			{
+				if (sharedMesh != null && !ReferenceEquals(sharedMesh, own)) sharedMesh = own = sharedMesh.Clone();
+				return sharedMesh;
+			}
+			set { sharedMesh = own = value; }
+		}
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		Material[] mats = new Material[0];
+		[NonSerialized] List<Material> made = new List<Material>();
+
+		Material Own(Material m)
+		{
+			if (m == null || made.Contains(m)) return m;
+			var copy = new Material(m);
+			made.Add(copy);
+			return copy;
+		}
+
+		public Material sharedMaterial
+		{
+			get { return mats.Length > 0 ? mats[0] : null; }
+			set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; }
+		}
+		public Material[] sharedMaterials
+		{
+			get { return (Material[])mats.Clone(); }
+			set { mats = value == null ? new Material[0] : (Material[])value.Clone(); }
+		}
+		public Material material
+		{
+			get { return mats.Length > 0 ? mats[0] = Own(mats[0]) : null; }
+			set { sharedMaterial = value; }
+		}
+		public Material[] materials
+		{
+			get { for (int i = 0; i < mats.Length; i++) mats[i] = Own(mats[i]); return (Material[])mats.Clone(); }
+			set { sharedMaterials = value; }
+		}
+
+		public Bounds bounds
+		{
+			get
+			{
+				MeshFilter f = GetComponent<MeshFilter>();
+				Mesh m = f != null ? f.sharedMesh : null;
+				if (m == null) return new Bounds(transform.position, Vector3.zero);
+				Vector3 lo = m.bounds.min, hi = m.bounds.max;
+				var b = new Bounds(transform.TransformPoint(lo), Vector3.zero);
+				for (int i = 1; i < 8; i++)
+					b.Encapsulate(transform.TransformPoint(new Vector3((i & 1) == 0 ? lo.x : hi.x, (i & 2) == 0 ? lo.y : hi.y, (i & 4) == 0 ? lo.z : hi.z)));
+				return b;
+			}
+		}
+	}
+
+	public class MeshRenderer : Renderer { }
+	public class ParticleRenderer : Renderer { }
+
+	public class ParticleEmitter : Behaviour
+	{
+		public bool emit = true;
+		public float minEmission = 50f, maxEmission = 50f;
+	}
+
+	public class TerrainData : Object
+	{
+		public Vector3 size = new Vector3(1000, 600, 1000);
+		float[,] h = new float[33, 33];
+
+		public int heightmapResolution { get { return h.GetLength(0); } set { h = new float[value, value]; } }
+
+		// Heights are indexed [y, x] (y along the terrain's z), each 0..1 of size.y.
+		public float[,] GetHeights(int xBase, int yBase, int width, int height)
+		{
+			var r = new float[height, width];
+			for (int y = 0; y < height; y++) for (int x = 0; x < width; x++) r[y, x] = h[yBase + y, xBase + x];
+			return r;
+		}
+		public void SetHeights(int xBase, int yBase, float[,] heights)
+		{
+			for (int y = 0; y < heights.GetLength(0); y++) for (int x = 0; x < heights.GetLength(1); x++) h[yBase + y, xBase + x] = heights[y, x];
+		}
+
+		public float GetInterpolatedHeight(float u, float v)
+		{
+			int res = h.GetLength(0) - 1;
+			if (res < 1) return h[0, 0] * size.y;
+			float fx = Math.Clamp(u, 0, 1) * res, fy = Math.Clamp(v, 0, 1) * res;
+			int x = Math.Min((int)fx, res - 1), y = Math.Min((int)fy, res - 1);
+			fx -= x; fy -= y;
+			float a = h[y, x] + (h[y, x + 1] - h[y, x]) * fx, b = h[y + 1, x] + (h[y + 1, x + 1] - h[y + 1, x]) * fx;
+			return (a + (b - a) * fy) * size.y;
+		}
+	}
+
+	public class Terrain : Behaviour
+	{
+		public TerrainData terrainData;
+		public float treeBillboardDistance = 50f, treeDistance = 5000f, detailObjectDistance = 80f;
+
+		public static Terrain activeTerrain
+		{
+			get
+			{
+				Terrain last = null;
+				foreach (Object o in FindObjectsOfType(typeof(Terrain))) if (((Terrain)o).enabled) last = (Terrain)o;
+				return last;
+			}
+		}
+
+		// World height of the ground under the point: the heightmap (or 0) above the terrain's own position.
+		public float SampleHeight(Vector3 worldPosition)
+		{
+			Vector3 p = transform.position;
+			if (terrainData == null) return p.y;
+			Vector3 s = terrainData.size;
+			return p.y + terrainData.GetInterpolatedHeight((worldPosition.x - p.x) / s.x, (worldPosition.z - p.z) / s.z);
+		}
+	}
+
+	public static class QualitySettings
+	{
+		public static QualityLevel currentLevel = QualityLevel.Fantastic;
+		public static int pixelLightCount = 4;
+	}
+
+	public static class LightmapSettings
+	{
+		public static LightmapsMode lightmapsMode = LightmapsMode.Dual;
+	}
+
+	public static class RenderSettings
+	{
+		public static bool fog;
+		public static Color fogColor = new Color(0.5f, 0.5f, 0.5f, 1f), ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f);
+		public static float fogDensity = 0.01f;
+	}
+}
