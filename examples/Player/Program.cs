@@ -65,6 +65,10 @@ static class Program
 				foreach (var g in Object.FindObjectsOfType(typeof(AudioSource)).Cast<AudioSource>().Where(a => a.isPlaying).GroupBy(a => a.clip.name))
 					Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  sound {0}{1} time {2:0.0} volume {3:0.##}",
 						g.Key, g.Count() > 1 ? " x" + g.Count() : "", g.First().time, g.First().volume * AudioListener.volume));
+				// What the models show: the skin of each textured model in the scene (GUI quads are drawn above).
+				foreach (Renderer r in Object.FindObjectsOfType(typeof(Renderer)))
+					if (r.enabled && r.gameObject.layer != LayerMask.NameToLayer("GUI") && r.sharedMaterial != null && r.sharedMaterial.mainTexture != null)
+						Console.WriteLine("  model " + r.transform.root.name + " skin " + r.sharedMaterial.mainTexture.name);
 				break;
 			case "quit": return false;
 			default: throw new ArgumentException("unknown command '" + w[0] + "'");

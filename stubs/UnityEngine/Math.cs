@@ -486,9 +486,8 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		static System.Random rng = new System.Random();
-		static int s;
-		public static int seed { get => s; set => rng = new System.Random(s = value); }
+		// A fixed seed, so that a run given the same commands plays out the same way.
+		static System.Random rng = new System.Random(1);
 		public static float value => (float)rng.NextDouble();
 		public static float Range(float min, float max) => min + (max - min) * value;
 		public static int Range(int min, int max) => max > min ? rng.Next(min, max) : min;
