@@ -271,6 +271,7 @@ public class GameControl : MonoBehaviour {
 			int playerNum = numCars - 1;
 			playerCar = cars[playerNum];
 			playerProgress = playerCar.GetComponent<RacerProgress>();
+			RacerProgress.playerProgress = playerProgress;
 			
 			cars[playerNum].isPlayer = true;
 			cars[playerNum].isHumanPlayer = true;

@@ -35,7 +35,6 @@ public class SpatialGrid< T > {
 		// Creates a scene object as the grid frame; positions are converted through it, so moving
 		// it moves the grid.
 		transform = new GameObject ("Spatial Grid").transform;
-		transform.position = bounds.center;
 
 		for (int x = 0; x < divisions.x; x++)
 			for (int y = 0; y < divisions.y; y++)
