@@ -85,6 +85,25 @@ public class CameraTests
 		Rig.Near(new Vector3(-5, 2, 0), Drive(5));
 	}
 
+	// Sway set on a still node: its shake node moves every frame, by small smooth steps.
+	[Fact]
+	public void CameraNodeSways()
+	{
+		TestScene.Fresh();
+		CameraNode n = null;
+		Engine.Build(() => { n = Cam.Node("Sway", null, Vector3.zero); n.swayMoveAmount = 0.5f; });
+		Engine.Step();
+		Vector3 last = n.camNode.localPosition, first = last;
+		for (int i = 0; i < 120; i++)
+		{
+			Engine.Step();
+			float step = (n.camNode.localPosition - last).magnitude;
+			Assert.InRange(step, 1e-6f, 0.02f);
+			last = n.camNode.localPosition;
+		}
+		Assert.True((last - first).magnitude > 0.01f);
+	}
+
 	[Fact]
 	public void TracksideCameraAheadAndSlowMotion()
 	{
