@@ -13,14 +13,15 @@ using Xunit;
 
 public class KinectTests
 {
-	// A standing figure 2.5 m from the sensor, facing it; each hand 0.4 m (reach) in front of its shoulder and up by leftUp/rightUp.
-	static string Frame(float leftUp, float rightUp, float reach = 0.4f)
+	// A standing figure 2.5 m from the sensor, facing it; each hand 0.4 m (reach) in front of its shoulder and up by leftUp/rightUp;
+	// the head headX to the side.
+	static string Frame(float leftUp, float rightUp, float reach = 0.4f, float headX = 0)
 	{
 		var p = new Vector3[21];
 		p[0] = new Vector3(0, 0.9f, 2.5f);
 		p[1] = new Vector3(0, 1.05f, 2.5f);
 		p[2] = new Vector3(0, 1.4f, 2.5f);
-		p[3] = new Vector3(0, 1.6f, 2.5f);
+		p[3] = new Vector3(headX, 1.6f, 2.5f);
 		for (int s = 0; s < 2; s++)
 		{
 			float x = s == 0 ? -0.1f : 0.1f;
@@ -102,6 +103,12 @@ public class KinectTests
 		Assert.Equal(0.67f, s.GetArmsExtended(), 2);
 		Hold(s, Frame(-0.3f, -0.3f, 0));
 		Assert.Equal(-0.6f, s.GetArmsExtended(), 2);
+		Assert.Equal(0f, s.BodyLeanAngle().z, 1);
+		Hold(s, Frame(-0.3f, -0.3f, 0.4f, 0.19f));
+		float lean = s.BodyLeanAngle().z;
+		Assert.InRange(Math.Abs(lean), 12f, 18f);
+		Hold(s, Frame(-0.3f, -0.3f, 0.4f, -0.19f));
+		Assert.Equal(-lean, s.BodyLeanAngle().z, 1);
 	}
 
 	static (TcpListener, int) Listen()
