@@ -211,6 +211,7 @@ public class DataTests
 	[Fact]
 	public void SmoothRandom_ChangesSmoothlyWithTime()
 	{
+		TestScene.Fresh();
 		var v = new List<Vector3>();
 		var f = new List<float>();
 		for (int i = 0; i < 300; i++)

@@ -238,7 +238,7 @@ static class Levels
 
 		GameObject terrain = new GameObject("Terrain");
 		terrain.transform.position = new Vector3(-200, 0, -200);
-		terrain.AddComponent<Terrain>().terrainData = new TerrainData { size = new Vector3(400, 50, 400) };
+		terrain.AddComponent<Terrain>();
 
 		GameObject ground = new GameObject("Ground");
 		ground.layer = LayerMask.NameToLayer("Ground");

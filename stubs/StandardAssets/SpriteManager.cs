@@ -1,4 +1,4 @@
-// Stand-in for the engine's standard-asset SpriteManager and Sprite: one mesh holding a quad per sprite, written from LinkedSpriteManager's calls, not the maker's files.
+// Stand-in for the engine's standard-asset SpriteManager and Sprite: one mesh holding a quad per sprite, written from what LinkedSpriteManager uses plus AddSprite and PlayAnim (the game makes no sprites; tests make them), not the maker's files.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -78,7 +78,7 @@ public class Sprite
 		manager.vertices[mv4] = clientTransform.TransformPoint(v4);
 	}
 
-	public void SetUV(Vector2 lowerLeft, Vector2 size)
+	internal void SetUV(Vector2 lowerLeft, Vector2 size)
 	{
 		uvSize = size;
 		manager.UVs[mv1] = new Vector2(lowerLeft.x, lowerLeft.y + size.y);

@@ -22,15 +22,12 @@ namespace UnityEngine
 
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f, minDistance = 1f, maxDistance = 500f;
-		public bool loop, mute, playOnAwake = true;
+		public bool loop;
 		[NonSerialized] bool isOn, paused;
 		[NonSerialized] float clock;
 
 		public bool isPlaying { get { return isOn; } }
 		public float time { get { return clock; } set { clock = value; } }
-
-		void OnEnable() { if (playOnAwake && clip != null && !isOn) Play(); }
-		protected internal override void OnEnabledChanged() { if (enabled) OnEnable(); else Stop(); }
 
 		public void Play()
 		{

@@ -16,33 +16,10 @@ namespace UnityEngine
 	{
 		Keyframe[] k = new Keyframe[0];
 		public AnimationCurve() { }
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-		public Keyframe[] keys
+		public AnimationCurve(params Keyframe[] keys)
 		{
-			get => (Keyframe[])k.Clone();
-			set { k = value == null ? new Keyframe[0] : (Keyframe[])value.Clone(); Array.Sort(k, (a, b) => a.time.CompareTo(b.time)); }
-		}
-		public int length => k.Length;
-		public Keyframe this[int i] => k[i];
-		// The new key gets the slope between its neighbours (one-sided at an end).
-		public int AddKey(float time, float value)
-		{
-			int i = AddKey(new Keyframe(time, value));
-			if (i < 0 || k.Length < 2) return i;
-			Keyframe a = k[Math.Max(i - 1, 0)], b = k[Math.Min(i + 1, k.Length - 1)];
-			k[i].inTangent = k[i].outTangent = (b.value - a.value) / (b.time - a.time);
-			return i;
-		}
-		// Returns the new key's index, or -1 when a key already sits at that time.
-		public int AddKey(Keyframe key)
-		{
-			if (Array.Exists(k, e => e.time == key.time)) return -1;
-			int i = 0;
-			while (i < k.Length && k[i].time < key.time) i++;
-			var l = new System.Collections.Generic.List<Keyframe>(k);
-			l.Insert(i, key);
-			k = l.ToArray();
-			return i;
+			k = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
+			Array.Sort(k, (a, b) => a.time.CompareTo(b.time));
 		}
 		// Outside the keys the curve holds the first/last value; between two keys it is the Hermite cubic through
 		// their values with the left key's outTangent and the right key's inTangent (slopes per unit time).

@@ -74,7 +74,6 @@ namespace UnityEngine
 			Time.time = (float)time;
 			Time.deltaTime = (float)dt;
 			Time.realtimeSinceStartup = (float)realtime;
-			Time.frameCount = Frame;
 			RunStarts();
 			fixedDue += dt;
 			while (Time.fixedDeltaTime > 0 && fixedDue >= Time.fixedDeltaTime - 1e-7)
@@ -276,19 +275,18 @@ namespace UnityEngine
 
 		// ---- coroutines and invokes ----
 
-		internal static Coroutine StartCoroutine(MonoBehaviour b, IEnumerator routine, string name)
+		internal static void StartCoroutine(MonoBehaviour b, IEnumerator routine, string name)
 		{
-			if (routine == null) return null;
+			if (routine == null) return;
 			if (!Wants(b))
 			{
 				Debug.LogError("Coroutine couldn't be started because the game object '" + b.name + "' is inactive!");
-				return null;
+				return;
 			}
 			var c = new Coroutine { owner = b, name = name };
-			c.stack.Push(routine);
+			c.routine = routine;
 			routines.Add(c);
 			Advance(c);
-			return c;
 		}
 
 		internal static void StopCoroutines(MonoBehaviour b, string name)
@@ -297,36 +295,24 @@ namespace UnityEngine
 				if (ReferenceEquals(c.owner, b) && (name == null || c.name == name)) c.done = true;
 		}
 
-		// Runs a coroutine until it yields something to wait for, or ends.
+		// Runs a coroutine to its next yield (null or 0: the next frame; WaitForSeconds; a WWW until done), or its end.
 		static void Advance(Coroutine c)
 		{
-			while (!c.done)
-			{
-				IEnumerator top = c.stack.Peek();
-				bool more;
-				try { more = top.MoveNext(); }
-				catch (Exception e) { LogException(e); c.done = true; return; }
-				if (c.done) return;
-				if (!more)
-				{
-					c.stack.Pop();
-					if (c.stack.Count == 0) c.done = true;
-					continue;
-				}
-				object y = top.Current;
-				if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
-				c.wait = y;
-				c.frame = Frame;
-				if (y is WaitForSeconds w) c.until = time + w.seconds;
-				return;
-			}
+			bool more;
+			try { more = c.routine.MoveNext(); }
+			catch (Exception e) { LogException(e); c.done = true; return; }
+			if (c.done) return;
+			if (!more) { c.done = true; return; }
+			object y = c.routine.Current;
+			c.wait = y;
+			c.frame = Frame;
+			if (y is WaitForSeconds w) c.until = time + w.seconds;
 		}
 
 		static bool Ready(Coroutine c)
 		{
 			if (c.frame >= Frame) return false;
 			if (c.wait is WaitForSeconds) return time >= c.until - 1e-9;
-			if (c.wait is Coroutine other) return other.done;
 			if (c.wait is WWW www) return www.isDone;
 			return true;
 		}
@@ -412,11 +398,6 @@ namespace UnityEngine
 			MethodInfo none = Find(t, name, 0);
 			return value == null ? none ?? one : one ?? none;
 		}
-
-		internal static void Send(Component c, string name, object arg)
-		{
-			c.gameObject.SendMessage(name, arg, SendMessageOptions.DontRequireReceiver);
-		}
 	}
 
 	public class YieldInstruction { }
@@ -427,16 +408,16 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class Coroutine : YieldInstruction
+	/// <summary>A running coroutine: one IEnumerator and what it last yielded.</summary>
+	internal sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal string name;
-		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+		internal IEnumerator routine;
 		internal bool done;
 		internal int frame;
 		internal object wait;
 		internal double until;
-		internal Coroutine() { }
 	}
 
 	public static class Time
@@ -446,7 +427,6 @@ namespace UnityEngine
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1;
 		public static float realtimeSinceStartup { get; internal set; }
-		public static int frameCount { get; internal set; }
 	}
 
 	public static class Application
@@ -469,14 +449,13 @@ namespace UnityEngine
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube }
 	public enum Space { World, Self }
 	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, WindowsWebPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{

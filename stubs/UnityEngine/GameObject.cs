@@ -1,5 +1,5 @@
 // Stand-in for the game engine (not the engine's code): GameObject — components, active state, tag and layer,
-// SendMessage, Find by name or tag, primitives.
+// SendMessage, Find by name, primitives.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -94,7 +94,6 @@ namespace UnityEngine
 			return null;
 		}
 		public Component[] GetComponents(Type type) { return comps.Where(type.IsInstanceOfType).ToArray(); }
-		public T[] GetComponents<T>() where T : Component { return comps.OfType<T>().ToArray(); }
 		public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type).FirstOrDefault(); }
 		public T GetComponentInChildren<T>() where T : Component { return (T)GetComponentInChildren(typeof(T)); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
@@ -114,7 +113,6 @@ namespace UnityEngine
 			foreach (Transform ch in t.children) Collect(ch, type, includeInactive, r);
 		}
 
-		public void SendMessage(string methodName) { Engine.Send(this, methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { Engine.Send(this, methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { Engine.Send(this, methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { Engine.Send(this, methodName, value, options); }
@@ -130,9 +128,6 @@ namespace UnityEngine
 			Transform t = top != null ? top.transform.Find(name.Substring(slash + 1)) : null;
 			return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return Scene.all.Where(g => g.tag == tag && Visible(g)).ToArray(); }
 
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{
@@ -145,7 +140,6 @@ namespace UnityEngine
 				case PrimitiveType.Sphere: g.AddComponent<SphereCollider>(); break;
 				case PrimitiveType.Capsule:
 				case PrimitiveType.Cylinder: g.AddComponent<CapsuleCollider>(); break;
-				default: g.AddComponent<MeshCollider>(); break;
 			}
 			return g;
 		}

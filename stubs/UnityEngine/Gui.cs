@@ -25,10 +25,7 @@ namespace UnityEngine
 		public GUIStyleState normal = new GUIStyleState();
 	}
 
-	public class GUIText : Behaviour
-	{
-		public string text;
-	}
+	public class GUIText : Behaviour { }
 
 	public static class GUI
 	{

@@ -28,13 +28,13 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-		static readonly bool[] mouseHeld = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
+		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
+		static readonly bool[] mouseHeld = new bool[3], mouseDown = new bool[3];
 		static Vector3 mouse, mouseDelta;
 		static Touch[] touchList = new Touch[0];
 		static Dictionary<string, KeyCode> names;
 
-		public static Vector3 acceleration { get; set; }
+		public static Vector3 acceleration { get { return Vector3.zero; } }
 		public static Vector3 mousePosition { get { return mouse; } }
 		public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
 		public static int touchCount { get { return touchList.Length; } }
@@ -70,7 +70,7 @@ namespace UnityEngine
 		public static void SetKey(KeyCode key, bool pressed)
 		{
 			if (pressed && held.Add(key)) down.Add(key);
-			if (!pressed && held.Remove(key)) up.Add(key);
+			if (!pressed) held.Remove(key);
 		}
 		public static void SetKey(string name, bool pressed) { SetKey(Code(name), pressed); }
 
@@ -83,7 +83,6 @@ namespace UnityEngine
 		public static void SetMouseButton(int button, bool pressed)
 		{
 			if (pressed && !mouseHeld[button]) mouseDown[button] = true;
-			if (!pressed && mouseHeld[button]) mouseUp[button] = true;
 			mouseHeld[button] = pressed;
 			SetKey(KeyCode.Mouse0 + button, pressed);
 		}
@@ -93,24 +92,17 @@ namespace UnityEngine
 		internal static void EndFrame()
 		{
 			down.Clear();
-			up.Clear();
 			Array.Clear(mouseDown, 0, 3);
-			Array.Clear(mouseUp, 0, 3);
 			mouseDelta = Vector3.zero;
 			GUI.Complete();
 		}
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 		public static bool GetKey(string name) { return GetKey(Code(name)); }
 		public static bool GetKeyDown(string name) { return GetKeyDown(Code(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(Code(name)); }
 		public static bool GetMouseButton(int button) { return mouseHeld[button]; }
 		public static bool GetMouseButtonDown(int button) { return mouseDown[button]; }
-		public static bool GetMouseButtonUp(int button) { return mouseUp[button]; }
-		public static bool anyKey { get { return held.Count > 0; } }
-		public static bool anyKeyDown { get { return down.Count > 0; } }
 
 		static float Pair(KeyCode neg, KeyCode pos, KeyCode neg2, KeyCode pos2)
 		{

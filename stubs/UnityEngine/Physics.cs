@@ -16,9 +16,7 @@ namespace UnityEngine
 
 	public struct WheelHit
 	{
-		public Vector3 point, normal;
-		public float force, forwardSlip, sidewaysSlip;
-		public Collider collider;
+		public Vector3 point;
 	}
 
 	public struct RaycastHit
@@ -26,23 +24,13 @@ namespace UnityEngine
 		public Vector3 point, normal;
 		public float distance;
 		public Collider collider;
-		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
-	}
-
-	public struct ContactPoint
-	{
-		public Vector3 point, normal;
-		public Collider thisCollider, otherCollider;
 	}
 
 	public class Collision
 	{
 		public Collider collider;
 		public Rigidbody rigidbody;
-		public ContactPoint[] contacts;
 		public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
-		public Transform transform => gameObject.transform;
 	}
 
 	public class Collider : Component
@@ -64,8 +52,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-
-		public Bounds bounds => World();
 
 		internal virtual Bounds World() => new Bounds(transform.position, Vector3.zero);
 
@@ -115,27 +101,10 @@ namespace UnityEngine
 		}
 	}
 
-	public class MeshCollider : Collider
-	{
-		public Mesh sharedMesh;
-		internal override Bounds World()
-		{
-			Mesh m = sharedMesh;
-			if (m == null)
-			{
-				MeshFilter f = GetComponent<MeshFilter>();
-				if (f != null) m = f.sharedMesh;
-			}
-			if (m == null) return base.World();
-			Bounds b = m.bounds;
-			return Box(b.center, b.extents);
-		}
-	}
-
 	public class WheelCollider : Collider
 	{
 		public Vector3 center;
-		public float radius = 0.5f, suspensionDistance = 0.1f, mass = 20;
+		public float radius = 0.5f, suspensionDistance = 0.1f;
 		public JointSpring suspensionSpring;
 		public WheelFrictionCurve forwardFriction, sidewaysFriction;
 		public float motorTorque, brakeTorque, steerAngle;
@@ -152,8 +121,6 @@ namespace UnityEngine
 			hit = grounded ? this.hit : default(WheelHit);
 			return grounded;
 		}
-
-		internal override Bounds World() => Ball(center, radius);
 	}
 
 	public class Rigidbody : Component
@@ -162,13 +129,11 @@ namespace UnityEngine
 		public float mass = 1, drag, angularDrag = 0.05f;
 		public bool useGravity = true, isKinematic;
 		public RigidbodyConstraints constraints;
-		[System.NonSerialized] internal bool moving, turning;
+		[System.NonSerialized] internal bool moving;
 		[System.NonSerialized] internal Vector3 movePos;
-		[System.NonSerialized] internal Quaternion moveRot;
 		[System.NonSerialized] internal List<WheelCollider> wheels = new List<WheelCollider>();
 
 		public void MovePosition(Vector3 position) { movePos = position; moving = true; }
-		public void MoveRotation(Quaternion rotation) { moveRot = rotation; turning = true; }
 	}
 
 	public static class Physics
@@ -182,17 +147,11 @@ namespace UnityEngine
 		static readonly List<WheelCollider> wheels = new List<WheelCollider>();
 		static readonly List<(Collider a, Collider b, bool trigger)> events = new List<(Collider, Collider, bool)>();
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-			=> Raycast(origin, direction, out RaycastHit hit, distance, layerMask);
-
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			Gather(query, false);
 			return Cast(query, origin, direction, distance, layerMask, null, false, out hitInfo);
 		}
-
-		public static bool Raycast(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-			=> Raycast(ray.origin, ray.direction, distance, layerMask);
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 			=> Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask);
@@ -286,7 +245,6 @@ namespace UnityEngine
 		{
 			Transform t = rb.transform;
 			if (rb.moving) { t.position = rb.movePos; rb.moving = false; }
-			if (rb.turning) { t.rotation = rb.moveRot; rb.turning = false; }
 			if (rb.isKinematic) return;
 			List<WheelCollider> ws = rb.wheels;
 			int on = 0, steerN = 0;
@@ -308,21 +266,16 @@ namespace UnityEngine
 			Vector3 fwd = t.forward;
 			fwd.y = 0;
 			fwd = fwd.sqrMagnitude > 1e-6f ? fwd.normalized : Vector3.forward;
-			float decay = Mathf.Clamp01(1 - rb.drag * dt), fSlip = 0, sSlip = 0;
+			float decay = Mathf.Clamp01(1 - rb.drag * dt);
 			Vector3 step;
 			if (on > 0)
 			{
 				// Wheels grip: only the forward speed survives; torque pushes, brakes slow toward 0, steering turns the heading.
-				Vector3 v = rb.velocity;
-				float s = Vector3.Dot(v, fwd), s0 = s;
-				Vector3 side = v - fwd * s;
-				side.y = 0;
-				sSlip = side.magnitude;
+				float s = Vector3.Dot(rb.velocity, fwd);
 				float m = Mathf.Max(rb.mass, 1e-4f);
 				s += push / m * dt;
 				s = Mathf.MoveTowards(s, 0, brake / m * dt);
 				s *= decay;
-				fSlip = s - s0;
 				float wheelbase = hi - lo > 0.1f ? hi - lo : 2f;
 				float yaw = steerN > 0 ? s * Mathf.Tan(steer / steerN * Mathf.Deg2Rad) / wheelbase : 0;
 				rb.angularVelocity = new Vector3(0, yaw, 0);
@@ -353,7 +306,7 @@ namespace UnityEngine
 			int g = 0;
 			float err = 0;
 			foreach (WheelCollider w in ws)
-				if (Ground(w, rb, ws.Count)) { g++; err += w.err; w.hit.forwardSlip = fSlip; w.hit.sidewaysSlip = sSlip; }
+				if (Ground(w, rb, ws.Count)) { g++; err += w.err; }
 			if (g > 0)
 			{
 				t.position -= Vector3.up * (err / g);
@@ -376,7 +329,7 @@ namespace UnityEngine
 			float load = rb.mass * gravity.magnitude / count;
 			float squeeze = Mathf.Clamp(js.targetPosition * travel + (js.spring > 0 ? load / js.spring : travel), 0, travel);
 			w.err = h.distance - 2 * r - travel + squeeze;
-			w.hit = new WheelHit { point = h.point, normal = h.normal, collider = h.collider, force = load };
+			w.hit = new WheelHit { point = h.point };
 			return true;
 		}
 
@@ -412,8 +365,8 @@ namespace UnityEngine
 				}
 				else
 				{
-					Send(e.a, "OnCollisionEnter", Hit(e.a, e.b));
-					Send(e.b, "OnCollisionEnter", Hit(e.b, e.a));
+					Send(e.a, "OnCollisionEnter", Hit(e.b));
+					Send(e.b, "OnCollisionEnter", Hit(e.a));
 				}
 			}
 		}
@@ -426,15 +379,7 @@ namespace UnityEngine
 			if (go != null) go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
 		}
 
-		// What `self` touched: one contact at the middle of the boxes' overlap, normal along the least overlap toward `self`.
-		static Collision Hit(Collider self, Collider other)
-		{
-			Vector3 lo = Vector3.Max(self.cb.min, other.cb.min), hi = Vector3.Min(self.cb.max, other.cb.max), size = hi - lo;
-			int axis = size.x <= size.y && size.x <= size.z ? 0 : size.y <= size.z ? 1 : 2;
-			Vector3 n = Vector3.zero;
-			n[axis] = self.cb.center[axis] >= other.cb.center[axis] ? 1 : -1;
-			ContactPoint cp = new ContactPoint { point = (lo + hi) * 0.5f, normal = n, thisCollider = self, otherCollider = other };
-			return new Collision { collider = other, rigidbody = other.body, contacts = new[] { cp } };
-		}
+		// What a collider touched: the other collider and its body.
+		static Collision Hit(Collider other) => new Collision { collider = other, rigidbody = other.body };
 	}
 }

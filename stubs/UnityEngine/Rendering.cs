@@ -1,4 +1,4 @@
-// Stand-in for the engine's rendering types (not the engine's code): nothing is drawn; cameras, meshes, bounds and settings are computed.
+// Stand-in for the engine's rendering types (not the engine's code): nothing is drawn; settings are stored values; cameras, meshes and bounds are computed.
 using System;
 using System.Collections.Generic;
 
@@ -22,7 +22,7 @@ namespace UnityEngine
 		public RenderTexture targetTexture;
 		float fixedAspect;
 
-		public bool isOrthoGraphic { get { return orthographic; } set { orthographic = value; } }
+		public bool isOrthoGraphic { set { orthographic = value; } }
 
 		public Rect pixelRect
 		{
@@ -73,32 +73,11 @@ namespace UnityEngine
 			Vector3 o = ScreenToLocal(position, nearClipPlane);
 			return new Ray(transform.position + transform.TransformDirection(o), transform.TransformDirection(orthographic ? Vector3.forward : o));
 		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			return transform.position + transform.TransformDirection(ScreenToLocal(position, position.z));
-		}
-
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			Vector3 l = transform.InverseTransformDirection(position - transform.position);
-			Rect p = pixelRect;
-			float sx, sy;
-			if (orthographic) { sx = l.x / (orthographicSize * aspect); sy = l.y / orthographicSize; }
-			else
-			{
-				float t = MathF.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-				sx = l.x / (l.z * t * aspect); sy = l.y / (l.z * t);
-			}
-			return new Vector3(p.x + (sx + 1) * 0.5f * p.width, p.y + (sy + 1) * 0.5f * p.height, l.z);
-		}
 	}
 
 	public class Light : Behaviour
 	{
 		public LightType type = LightType.Point;
-		public Color color = Color.white;
-		public float intensity = 1f;
 		public LightShadows shadows;
 	}
 
@@ -107,27 +86,14 @@ namespace UnityEngine
 		public Material material;
 	}
 
-	public class Shader : Object
-	{
-		static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
-		public static Shader Find(string name)
-		{
-			Shader s;
-			if (!found.TryGetValue(name, out s)) found[name] = s = new Shader { name = name };
-			return s;
-		}
-	}
-
 	public class Material : Object
 	{
-		public Shader shader;
 		public Color color = Color.white;
 		public Texture mainTexture;
 		public Material() { }
-		public Material(Shader shader) { this.shader = shader; name = ""; }
 		public Material(Material source)
 		{
-			name = source.name; shader = source.shader; color = source.color; mainTexture = source.mainTexture;
+			name = source.name; color = source.color; mainTexture = source.mainTexture;
 		}
 	}
 
@@ -145,20 +111,17 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		public TextureFormat format;
 		public int mipmapCount = 1;
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
-			this.width = width; this.height = height; this.format = format;
+			this.width = width; this.height = height;
 			if (mipmap) for (int s = Math.Max(width, height); s > 1; s >>= 1) mipmapCount++;
 		}
 
-		public Color GetPixel(int x, int y) { return Pixel(x, y); }
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) Pixels[y * width + x] = c; }
 		public void SetPixels(Color[] colors) { Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length)); }
-		public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
 		public void Apply() { }
 
 		// A pixel of mip level m is the average of the 2^m x 2^m block of base pixels under it.
@@ -193,8 +156,7 @@ namespace UnityEngine
 	public class RenderTexture : Texture
 	{
 		public static RenderTexture active;
-		public int depth;
-		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
+		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
 	}
 
 	public class Mesh : Object
@@ -212,15 +174,7 @@ namespace UnityEngine
 		public Color[] colors { get { return Copy(c); } set { c = Copy(value); } }
 		public int vertexCount { get { return v.Length; } }
 
-		public int subMeshCount
-		{
-			get { return subs.Count; }
-			set
-			{
-				while (subs.Count < value) subs.Add(new int[0]);
-				if (value > 0 && subs.Count > value) subs.RemoveRange(value, subs.Count - value);
-			}
-		}
+		public int subMeshCount { get { return subs.Count; } }
 
 		public int[] triangles
 		{
@@ -228,14 +182,6 @@ namespace UnityEngine
 			set { subs = new List<int[]> { Copy(value) }; RecalculateBounds(); }
 		}
 		public int[] GetTriangles(int submesh) { return Copy(subs[submesh]); }
-		public void SetTriangles(int[] tris, int submesh) { subs[submesh] = Copy(tris); RecalculateBounds(); }
-
-		public void Clear()
-		{
-			v = new Vector3[0]; n = new Vector3[0]; t = new Vector2[0]; c = new Color[0];
-			subs = new List<int[]> { new int[0] };
-			bounds = new Bounds();
-		}
 
 		public void RecalculateBounds()
 		{
@@ -258,24 +204,14 @@ namespace UnityEngine
 			n = sum;
 		}
 
-		internal Mesh Clone()
-		{
-			var m = new Mesh { name = name, v = Copy(v), n = Copy(n), t = Copy(t), c = Copy(c), bounds = bounds };
-			m.subs = new List<int[]>();
-			foreach (int[] s in subs) m.subs.Add(Copy(s));
-			return m;
-		}
-
-		// Unit meshes: cube +-0.5, plane 10x10 on y=0 facing up, quad 1x1 facing -z, sphere radius 0.5,
-		// cylinder radius 0.5 height 2, capsule radius 0.5 height 2; coarse, with normals and uv.
+		// Unit meshes: cube +-0.5, sphere radius 0.5, cylinder radius 0.5 height 2, capsule radius 0.5 height 2;
+		// coarse, with normals and uv.
 		public static Mesh Primitive(PrimitiveType type)
 		{
 			var vs = new List<Vector3>(); var uvs = new List<Vector2>(); var tris = new List<int>(); var ns = new List<Vector3>();
 			if (type == PrimitiveType.Cube)
 				foreach (Vector3 d in new[] { Vector3.up, Vector3.down, Vector3.forward, Vector3.back, Vector3.left, Vector3.right })
 					Face(vs, uvs, tris, d * 0.5f, d, d.y != 0 ? Vector3.forward : Vector3.up, 0.5f);
-			else if (type == PrimitiveType.Plane) Face(vs, uvs, tris, Vector3.zero, Vector3.up, Vector3.forward, 5f);
-			else if (type == PrimitiveType.Quad) Face(vs, uvs, tris, Vector3.zero, Vector3.back, Vector3.up, 0.5f);
 			else
 			{
 				var rings = new List<Vector2>();
@@ -327,17 +263,7 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-		[NonSerialized] Mesh own;
-
-		public Mesh mesh
-		{
-			get
-			{
-				if (sharedMesh != null && !ReferenceEquals(sharedMesh, own)) sharedMesh = own = sharedMesh.Clone();
-				return sharedMesh;
-			}
-			set { sharedMesh = own = value; }
-		}
+		public Mesh mesh { set { sharedMesh = value; } }
 	}
 
 	public class Renderer : Component
@@ -359,20 +285,11 @@ namespace UnityEngine
 			get { return mats.Length > 0 ? mats[0] : null; }
 			set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; }
 		}
-		public Material[] sharedMaterials
-		{
-			get { return (Material[])mats.Clone(); }
-			set { mats = value == null ? new Material[0] : (Material[])value.Clone(); }
-		}
+		public Material[] sharedMaterials { get { return (Material[])mats.Clone(); } }
 		public Material material
 		{
 			get { return mats.Length > 0 ? mats[0] = Own(mats[0]) : null; }
 			set { sharedMaterial = value; }
-		}
-		public Material[] materials
-		{
-			get { for (int i = 0; i < mats.Length; i++) mats[i] = Own(mats[i]); return (Material[])mats.Clone(); }
-			set { sharedMaterials = value; }
 		}
 
 		public Bounds bounds
@@ -396,45 +313,12 @@ namespace UnityEngine
 
 	public class ParticleEmitter : Behaviour
 	{
-		public bool emit = true;
 		public float minEmission = 50f, maxEmission = 50f;
-	}
-
-	public class TerrainData : Object
-	{
-		public Vector3 size = new Vector3(1000, 600, 1000);
-		float[,] h = new float[33, 33];
-
-		public int heightmapResolution { get { return h.GetLength(0); } set { h = new float[value, value]; } }
-
-		// Heights are indexed [y, x] (y along the terrain's z), each 0..1 of size.y.
-		public float[,] GetHeights(int xBase, int yBase, int width, int height)
-		{
-			var r = new float[height, width];
-			for (int y = 0; y < height; y++) for (int x = 0; x < width; x++) r[y, x] = h[yBase + y, xBase + x];
-			return r;
-		}
-		public void SetHeights(int xBase, int yBase, float[,] heights)
-		{
-			for (int y = 0; y < heights.GetLength(0); y++) for (int x = 0; x < heights.GetLength(1); x++) h[yBase + y, xBase + x] = heights[y, x];
-		}
-
-		public float GetInterpolatedHeight(float u, float v)
-		{
-			int res = h.GetLength(0) - 1;
-			if (res < 1) return h[0, 0] * size.y;
-			float fx = Math.Clamp(u, 0, 1) * res, fy = Math.Clamp(v, 0, 1) * res;
-			int x = Math.Min((int)fx, res - 1), y = Math.Min((int)fy, res - 1);
-			fx -= x; fy -= y;
-			float a = h[y, x] + (h[y, x + 1] - h[y, x]) * fx, b = h[y + 1, x] + (h[y + 1, x + 1] - h[y + 1, x]) * fx;
-			return (a + (b - a) * fy) * size.y;
-		}
 	}
 
 	public class Terrain : Behaviour
 	{
-		public TerrainData terrainData;
-		public float treeBillboardDistance = 50f, treeDistance = 5000f, detailObjectDistance = 80f;
+		public float treeBillboardDistance = 50f;
 
 		public static Terrain activeTerrain
 		{
@@ -444,15 +328,6 @@ namespace UnityEngine
 				foreach (Object o in FindObjectsOfType(typeof(Terrain))) if (((Terrain)o).enabled) last = (Terrain)o;
 				return last;
 			}
-		}
-
-		// World height of the ground under the point: the heightmap (or 0) above the terrain's own position.
-		public float SampleHeight(Vector3 worldPosition)
-		{
-			Vector3 p = transform.position;
-			if (terrainData == null) return p.y;
-			Vector3 s = terrainData.size;
-			return p.y + terrainData.GetInterpolatedHeight((worldPosition.x - p.x) / s.x, (worldPosition.z - p.z) / s.z);
 		}
 	}
 
@@ -469,8 +344,6 @@ namespace UnityEngine
 
 	public static class RenderSettings
 	{
-		public static bool fog;
-		public static Color fogColor = new Color(0.5f, 0.5f, 0.5f, 1f), ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f);
-		public static float fogDensity = 0.01f;
+		public static Color fogColor = new Color(0.5f, 0.5f, 0.5f, 1f);
 	}
 }

@@ -32,7 +32,6 @@ namespace UnityEngine
 						if (p.Length != 3) continue;
 						string key = Unescape(p[1]), v = Unescape(p[2]);
 						if (p[0] == "i") data[key] = int.Parse(v, Inv);
-						else if (p[0] == "f") data[key] = float.Parse(v, Inv);
 						else data[key] = v;
 					}
 				return data;
@@ -57,8 +56,8 @@ namespace UnityEngine
 			var lines = new List<string>();
 			foreach (var kv in Data)
 			{
-				string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-				string v = kv.Value is float ? ((float)kv.Value).ToString("R", Inv) : Convert.ToString(kv.Value, Inv);
+				string type = kv.Value is int ? "i" : "s";
+				string v = Convert.ToString(kv.Value, Inv);
 				lines.Add(type + "\t" + Escape(kv.Key) + "\t" + Escape(v));
 			}
 			File.WriteAllLines(loadedPath, lines);
@@ -72,13 +71,10 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value); }
 		public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-		public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
 		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
 		public static bool HasKey(string key) { return Data.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
 	}
 
 	public class TextAsset : Object
@@ -111,7 +107,6 @@ namespace UnityEngine
 		static Dictionary<string, int> layers;
 		int mask;
 
-		public int value { get { return mask; } set { mask = value; } }
 		public static implicit operator int(LayerMask m) { return m.mask; }
 		public static implicit operator LayerMask(int v) { return new LayerMask { mask = v }; }
 
@@ -158,7 +153,6 @@ namespace UnityEngine
 	public class WWW
 	{
 		static readonly HttpClient client = new HttpClient();
-		public readonly string url;
 		volatile bool done;
 		byte[] data = new byte[0];
 		string err;
@@ -167,7 +161,6 @@ namespace UnityEngine
 
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			byte[] post = form == null ? null : form.data;
 			Task.Run(async () =>
 			{
@@ -201,7 +194,6 @@ namespace UnityEngine
 
 		public bool isDone { get { return done; } }
 		public string error { get { return done ? err : null; } }
-		public byte[] bytes { get { return done ? data : new byte[0]; } }
 		public string text { get { return done ? Encoding.UTF8.GetString(data) : ""; } }
 	}
 
