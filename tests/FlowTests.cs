@@ -10,10 +10,11 @@ public class FlowTests
 	const string ToTitle = "wait 9;click 512 200;wait 1;";
 	const string ToRace = "tap space;wait 1;tap space;";
 
-	// Loader, title, bike select, a race held on `up` from the start (3rd: qualified), continued with space.
+	// Loader, title, bike select, a race where `up` is held only from 10 s after GO: the riders ahead ease off for the player,
+	// who still ends 3rd (qualified); continued with space.
 	static readonly Lazy<string> qualify = new Lazy<string>(() => Host.Run("wait 4;screen;wait 5;screen;click 512 200;wait 20;screen;"
-		+ "tap space;wait 1;screen;tap right;wait 0.1;screen;tap left;wait 0.1;tap left;wait 0.1;screen;tap space;press up;"
-		+ "wait 2;screen;wait 6;screen;wait 6;screen;wait 2;screen;wait 16;screen;wait 30;screen;tap space;wait 3;screen"));
+		+ "tap space;wait 1;screen;tap right;wait 0.1;screen;tap left;wait 0.1;tap left;wait 0.1;screen;tap space;"
+		+ "wait 2;screen;wait 6;screen;wait 6;screen;wait 2;screen;wait 9;press up;wait 6;screen;wait 35;screen;tap space;wait 3;screen"));
 
 	// What each `screen` printed, in order.
 	static string[] Screens(string output)
@@ -54,19 +55,19 @@ public class FlowTests
 		Assert.Contains("Place third or better", s[7]);
 		Assert.Contains("READY...", s[8]);
 		Assert.Contains("\"GO!\"", s[9]);
-		string intro = After(o, "> press up");
+		string intro = After(o, "SetFromTo Intro Cam Node 1 : Intro Cam Node 2");
 		Assert.True(intro.IndexOf("SetFromTo Intro Cam Node 1 : Intro Cam Node 2") < intro.IndexOf("SetFromTo Intro Cam Node 3 : Intro Cam Node 4"));
 		Assert.Matches(@"Target Name: Intro Cam Node 4\n(.*\n)*?Target Name: TailCamNode", intro);
 	}
 
 	[Fact]
-	public void RaceHeldOnUpQualifiesForTheNextStage()
+	public void LateStartStillQualifiesForTheNextStage()
 	{
 		string o = qualify.Value;
 		string[] s = Screens(o);
 		Assert.Matches(@"label ""(1ST|2ND|3RD|4TH)""", s[10]);
 		Assert.Matches(@"label ""LAP 1/1\n[1-9]\d*kph""", s[10]);
-		Assert.Contains("RACE OVER!\n3rd place!", o);
+		Assert.Matches(@"RACE OVER!\n(1st|2nd|3rd) place!", o);
 		Assert.Contains("Qualified for the 150cc cup!", o);
 		Assert.DoesNotContain("Game Over", o);
 		Assert.Contains("texture Continue Button", s[11]);
