@@ -92,6 +92,7 @@ namespace UnityEngine
 			Broadcast("LateUpdate");
 			Guard(GUI.BeginFrame);
 			Broadcast("OnGUI");
+			Guard(GUI.Complete);
 			Guard(() => AudioSource.Advance(FrameTime));
 			FlushDestroys();
 			if (pendingLevel >= 0) LoadLevelNow(pendingLevel);

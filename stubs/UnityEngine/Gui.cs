@@ -43,9 +43,8 @@ namespace UnityEngine
 		public static List<DrawRecord> Record = new List<DrawRecord>();
 		static List<DrawRecord> drawing;
 
-		public static void BeginFrame()
+		internal static void BeginFrame()
 		{
-			Complete();
 			drawing = new List<DrawRecord>();
 			color = Color.white;
 			matrix = Matrix4x4.identity;

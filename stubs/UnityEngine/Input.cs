@@ -94,7 +94,6 @@ namespace UnityEngine
 			down.Clear();
 			Array.Clear(mouseDown, 0, 3);
 			mouseDelta = Vector3.zero;
-			GUI.Complete();
 		}
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
