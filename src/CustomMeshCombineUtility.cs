@@ -16,6 +16,8 @@ public class CustomMeshCombineUtility {
 
 	/// <summary>
 	/// Every instance's vertices go in, moved by its matrix, with the triangles of its sub-mesh.
+	/// Normals are turned by the inverse transpose of the matrix and normalised, so they stay
+	/// square to a stretched or mirrored surface and point out of it.
 	/// Colours are kept only if some mesh has them (white for the rest). The triangles are the
 	/// same with or without strips, so generateStrips changes nothing.
 	/// </summary>
@@ -31,9 +33,10 @@ public class CustomMeshCombineUtility {
 			Vector2[] t = mi.mesh.uv;
 			Color[] c = mi.mesh.colors;
 			hasColors |= c.Length > 0;
+			Matrix4x4 normalMatrix = mi.transform.inverse.transpose;
 			for (int i = 0; i < v.Length; i++) {
 				vertices.Add(mi.transform.MultiplyPoint(v[i]));
-				normals.Add(i < n.Length ? mi.transform.MultiplyVector(n[i]).normalized : Vector3.zero);
+				normals.Add(i < n.Length ? normalMatrix.MultiplyVector(n[i]).normalized : Vector3.zero);
 				uv.Add(i < t.Length ? t[i] : Vector2.zero);
 				colors.Add(i < c.Length ? c[i] : Color.white);
 			}

@@ -168,16 +168,24 @@ public class SceneTests
 	public void CustomCombineChildren_MergesOneMeshPerMaterialAndUndoes()
 	{
 		TestScene.Fresh();
-		Material red = new Material { name = "red" }, blue = new Material { name = "blue" };
+		Material red = new Material { name = "red" }, blue = new Material { name = "blue" }, white = new Material { name = "white" };
 		GameObject root = new GameObject("Root");
 		root.transform.position = new Vector3(10, 0, 0);
 		root.transform.rotation = Quaternion.Euler(0, 30, 0);
 		var c = root.AddComponent<CustomCombineChildren>();
 		GameObject[] parts = { Part(root.transform, Vector3.right, red), Part(root.transform, Vector3.up * 2, red), Part(root.transform, Vector3.forward * 3, blue) };
+		// A sphere stretched (2, 1, 1): its surface is x²/4 + y² + z² = r², so the normal at (x, y, z) is along (x/4, y, z).
+		GameObject ball = Part(root.transform, Vector3.zero, white);
+		ball.transform.localRotation = Quaternion.identity;
+		ball.transform.localScale = new Vector3(2, 1, 1);
+		ball.GetComponent<MeshFilter>().sharedMesh = Mesh.Primitive(PrimitiveType.Sphere);
 		Func<MeshFilter[]> made = () => root.GetComponentsInChildren<MeshFilter>().Where(f => f.CompareTag("DontCombine")).ToArray();
 		c.Combine();
-		Assert.Equal(2, made().Length);
+		Assert.Equal(3, made().Length);
 		Mesh r = made().Single(f => f.renderer.sharedMaterial == red).sharedMesh, b = made().Single(f => f.renderer.sharedMaterial == blue).sharedMesh;
+		Mesh w = made().Single(f => f.renderer.sharedMaterial == white).sharedMesh;
+		for (int i = 0; i < w.vertexCount; i++)
+			Assert.True(Vector3.Angle(Vector3.Scale(w.vertices[i], new Vector3(0.25f, 1, 1)), w.normals[i]) < 1, "normal " + i + " " + w.normals[i]);
 		Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, r.triangles);
 		Assert.Equal(3, b.vertexCount);
 		for (int i = 0; i < 6; i++)
@@ -185,7 +193,7 @@ public class SceneTests
 		Near(root.transform.InverseTransformDirection(parts[2].transform.TransformDirection(Vector3.back)), b.normals[0]);
 		Assert.All(parts, p => Assert.False(p.renderer.enabled));
 		Assert.Contains("already combined", Logged(c.Combine));
-		Assert.Equal(2, made().Length);
+		Assert.Equal(3, made().Length);
 		c.UnCombine();
 		Engine.Step();
 		Assert.Empty(made());

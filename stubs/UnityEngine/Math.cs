@@ -256,6 +256,46 @@ namespace UnityEngine
 			return new Vector3(v.x, v.y, v.z) / v.w;
 		}
 		public Vector3 MultiplyVector(Vector3 v) => this * new Vector4(v.x, v.y, v.z, 0);
+		public Matrix4x4 transpose
+		{
+			get
+			{
+				Matrix4x4 m = new Matrix4x4();
+				for (int r = 0; r < 4; r++)
+					for (int c = 0; c < 4; c++)
+						m[r, c] = this[c, r];
+				return m;
+			}
+		}
+		// Gauss-Jordan elimination with partial pivoting; a singular matrix gives all zeros.
+		public Matrix4x4 inverse
+		{
+			get
+			{
+				Matrix4x4 a = this, m = identity;
+				for (int c = 0; c < 4; c++)
+				{
+					int p = c;
+					for (int r = c + 1; r < 4; r++)
+						if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
+					if (a[p, c] == 0) return new Matrix4x4();
+					for (int k = 0; k < 4; k++)
+					{
+						(a[c, k], a[p, k]) = (a[p, k], a[c, k]);
+						(m[c, k], m[p, k]) = (m[p, k], m[c, k]);
+					}
+					float d = a[c, c];
+					for (int k = 0; k < 4; k++) { a[c, k] /= d; m[c, k] /= d; }
+					for (int r = 0; r < 4; r++)
+					{
+						float f = a[r, c];
+						if (r == c || f == 0) continue;
+						for (int k = 0; k < 4; k++) { a[r, k] -= f * a[c, k]; m[r, k] -= f * m[c, k]; }
+					}
+				}
+				return m;
+			}
+		}
 	}
 
 	public struct Color
