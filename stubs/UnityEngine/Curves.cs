@@ -15,7 +15,6 @@ namespace UnityEngine
 	public class AnimationCurve
 	{
 		Keyframe[] k = new Keyframe[0];
-		public AnimationCurve() { }
 		public AnimationCurve(params Keyframe[] keys)
 		{
 			k = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();

@@ -15,7 +15,6 @@ namespace UnityEngine
 		public Transform transform { get; private set; }
 		public GameObject gameObject { get { return this; } }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -67,8 +66,7 @@ namespace UnityEngine
 		{
 			if (type == typeof(Transform)) return transform;
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (t != null && GetComponent(t) == null) AddComponent(t);
+				if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
 			Component c = Add((Component)Activator.CreateInstance(type, true));
 			if (c is MonoBehaviour b) Engine.Refresh(b);
 			return c;

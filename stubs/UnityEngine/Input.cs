@@ -6,15 +6,14 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Plus = 43, Comma = 44, Minus = 45, Period = 46, Slash = 47,
+		None = 0, Space = 32, Plus = 43, Minus = 45,
 		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9, Equals = 61,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow, F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-		Mouse0 = 323, Mouse1, Mouse2
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+		Mouse0 = 323
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Stationary, Ended }
 
 	public struct Touch
 	{
@@ -52,13 +51,7 @@ namespace UnityEngine
 					else if (k == KeyCode.Equals) s = "=";
 					else if (k == KeyCode.Minus) s = "-";
 					else if (k == KeyCode.Plus) s = "+";
-					else if (k == KeyCode.Comma) s = ",";
-					else if (k == KeyCode.Period) s = ".";
-					else if (k == KeyCode.Slash) s = "/";
-					else if (k >= KeyCode.Mouse0 && k <= KeyCode.Mouse2) s = "mouse " + (k - KeyCode.Mouse0);
-					else
-						for (int i = s.Length - 1; i > 0; i--)
-							if (char.IsUpper(s[i]) && char.IsLower(s[i - 1])) s = s.Insert(i, " ");
+					else if (k == KeyCode.Mouse0) s = "mouse 0";
 					names[s.ToLowerInvariant()] = k;
 				}
 			}

@@ -120,7 +120,7 @@ namespace UnityEngine
 			foreach (FieldInfo f in Fields(src.GetType())) f.SetValue(dst, Copy(f.GetValue(src), map, 0));
 		}
 
-		// Serialized fields: game classes public or [SerializeField]; engine classes every field not [NonSerialized].
+		// Serialized fields: game classes public; engine classes every field not [NonSerialized].
 		static FieldInfo[] Fields(Type t)
 		{
 			FieldInfo[] r;
@@ -132,7 +132,7 @@ namespace UnityEngine
 				bool engine = b.Assembly == typeof(Object).Assembly;
 				foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					if (!f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly && Copyable(f.FieldType)
-						&& (engine || f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+						&& (engine || f.IsPublic))
 						l.Add(f);
 			}
 			return fieldCache[t] = l.ToArray();

@@ -7,7 +7,7 @@ namespace UnityEngine
 	public enum RigidbodyConstraints
 	{
 		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
-		FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+		FreezeRotationZ = 64
 	}
 
 	public struct JointSpring { public float spring, damper, targetPosition; }
@@ -156,10 +156,9 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 			=> Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask);
 
-		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
+		public static void IgnoreCollision(Collider collider1, Collider collider2)
 		{
-			long k = Key(collider1, collider2);
-			if (ignore) ignored.Add(k); else ignored.Remove(k);
+			ignored.Add(Key(collider1, collider2));
 		}
 
 		static long Key(Collider a, Collider b)

@@ -4,12 +4,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum LightType { Spot, Directional, Point }
-	public enum LightShadows { None, Hard, Soft }
-	public enum QualityLevel { Fastest, Fast, Simple, Good, Beautiful, Fantastic }
-	public enum LightmapsMode { Single, Dual, Directional }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Nothing = 4 }
+	public enum TextureFormat { RGB24 = 3, ARGB32 = 5 }
+	public enum LightType { Directional, Point }
+	public enum LightShadows { None, Soft }
+	public enum QualityLevel { Simple, Good, Fantastic }
+	public enum LightmapsMode { Single, Dual }
 
 	public class Camera : Behaviour
 	{

@@ -106,14 +106,13 @@ namespace UnityEngine
 
 		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
 		{
-			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
+			position += TransformDirection(translation);
 		}
-		public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self) { Turn(Quaternion.Euler(eulerAngles), relativeTo); }
+		public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self) { Turn(Quaternion.Euler(eulerAngles)); }
 		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) { Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo); }
-		void Turn(Quaternion q, Space relativeTo)
+		void Turn(Quaternion q)
 		{
-			if (relativeTo == Space.Self) localRotation = Quaternion.Normalize(localRotation * q);
-			else rotation = Quaternion.Normalize(q * rotation);
+			localRotation = Quaternion.Normalize(localRotation * q);
 		}
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
