@@ -219,8 +219,9 @@ public class Car : MonoBehaviour
         // Steering back through centre moves three times faster than steering further out.
         float steerMod = (steerAngle > 0.0f && input.x < 0.0f) || (steerAngle < 0.0f && input.x > 0.0f) ? 3.0f : 1.0f;
     
+        // steerSpeed is in full locks a second, so 1 reaches a 30 degree lock in one second.
         float wAngle = input.x * range;
-        steerAngle = Mathf.MoveTowards(steerAngle, wAngle, steerSpeed * steerMod * Time.deltaTime);
+        steerAngle = Mathf.MoveTowards(steerAngle, wAngle, steerSpeed * range * steerMod * Time.deltaTime);
 
         foreach(Wheel sw in steerWheels) {
             sw.steerAngle = steerAngle;

@@ -224,6 +224,7 @@ public class GameControl : MonoBehaviour {
 			//get GUI for display
 			positionDisplay = GameObject.Find("PositionDisplay").GetComponent<GuiItem>();
 			lapDisplay = GameObject.Find("LapDisplay").GetComponent<GuiItem>();
+			lastPositionDisplayed = -1;
 
 			// Stage 1 gives 4 riders and stage 5 gives 8, which stays within numOrdinal and
 			// numbers. stageNum must be 1..5 for the table lookups.

@@ -478,11 +478,12 @@ public class KinectSkeleton : MonoBehaviour {
 			foreach (Transform t in transforms)
 			{
 				// EndsWith matches names that end in the bone name; when several match, the last
-				// one in hierarchy order wins.
+				// one in hierarchy order wins. The joint of the same name is not a bone.
 				if (t.name.EndsWith(pair.Value))
 				{
 					Transform joint = joints[(int)pair.Key];
-					jointParentMap[pair.Key] = t;
+					if (t != joint)
+						jointParentMap[pair.Key] = t;
 				}
 			}
 		}

@@ -23,6 +23,7 @@ public class UserCarInput : MonoBehaviour {
 	public AudioClip skidSound;
 	public float assistAmount = .3f;
 	Vector2 input = Vector2.zero;
+	bool keyThrottle;
 	public int startStage = 1;
 	
 	float collideAssistDuration = 1.5f;
@@ -99,11 +100,15 @@ public class UserCarInput : MonoBehaviour {
 		float h = Input.GetAxisRaw("Horizontal");
 		input.x = Mathf.Clamp( h, -1, 1);
 		float v = Input.GetAxisRaw("Vertical");
-		// Space forces full throttle and overrides the vertical axis.
+		// Space forces full throttle and overrides the vertical axis. Without a key held, the
+		// throttle set by the on-screen controls is kept and eases back to zero below.
 		if(Input.GetKey(KeyCode.Space)) {
 			v = 1;
 		}
-		input.y = Mathf.Clamp( v, -1, 1);
+		if(v != 0 || keyThrottle) {
+			input.y = Mathf.Clamp( v, -1, 1);
+		}
+		keyThrottle = v != 0;
 
 		
 		RoutePoint p = progress.progressCheckPoint;

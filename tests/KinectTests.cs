@@ -111,6 +111,31 @@ public class KinectTests
 		Assert.Equal(-lean, s.BodyLeanAngle().z, 1);
 	}
 
+	// A skinned model's bones, named like the joints they follow, hang from the joints' rotate nodes and move with the pose.
+	[Fact]
+	public void KinectSkeleton_SkinnedBipedCarriesTheModelsBones()
+	{
+		TestScene.Fresh();
+		KinectSkeleton s = null;
+		Transform spine = null, head = null;
+		Engine.Build(() =>
+		{
+			var g = new GameObject("Skeleton");
+			spine = new GameObject("Bip01 Spine").transform;
+			spine.parent = g.transform;
+			head = new GameObject("Bip01 Head").transform;
+			head.parent = spine;
+			head.localPosition = new Vector3(0, 0.6f, 0);
+			s = g.AddComponent<KinectSkeleton>();
+			s.skeletonDisplayType = KinectSkeleton.SkeletonDisplayType.SkinnedBiped;
+			s.scale = Vector3.one;
+		});
+		Assert.Same(s.jointRotateNodes[(int)JointID.Spine], spine.parent);
+		Assert.Same(s.jointRotateNodes[(int)JointID.Head], head.parent);
+		Hold(s, Frame(-0.3f, -0.3f));
+		Assert.Equal(1.57f, head.position.y, 3);
+	}
+
 	static (TcpListener, int) Listen()
 	{
 		var l = new TcpListener(IPAddress.Loopback, 0);

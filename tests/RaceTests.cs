@@ -34,7 +34,6 @@ static class Rig
 		box.size = new Vector3(1.2f, 0.8f, 2f);
 		Car car = c.AddComponent<Car>();
 		car.engineTorqueCurve = new AnimationCurve(new Keyframe(0, 0.6f), new Keyframe(0.5f, 1), new Keyframe(0.9f, 1), new Keyframe(1, 0.2f));
-		car.steerSpeed = 60;
 		car.isPlayer = car.isHumanPlayer = player;
 		car.id = player ? 1 : 0;
 		c.AddComponent<RacerProgress>();
@@ -214,6 +213,28 @@ public class RaceTests
 		}
 		Assert.InRange(x[0], 0.6f, 0.9f);
 		Assert.Equal(-1, x[1]);
+	}
+
+	// The on-screen accelerate and brake, sent each frame while held, drive the car and ease off once let go; a key takes over.
+	[Fact]
+	public void UserOnScreenThrottle()
+	{
+		TestScene.Fresh();
+		Car car = OnTrack(true);
+		var user = car.GetComponent<UserCarInput>();
+		for (int i = 0; i < 30; i++) { user.InputAccelerate(); Engine.Step(); }
+		Assert.Equal(1, car.input.y);
+		Engine.Run(0.5f);
+		Assert.InRange(car.input.y, 0.4f, 0.9f);
+		user.InputBrake();
+		Engine.Step();
+		Assert.Equal(-1, car.input.y);
+		Input.SetKey("up", true);
+		Engine.Step();
+		Assert.Equal(1, car.input.y);
+		Input.SetKey("up", false);
+		Engine.Step();
+		Assert.Equal(0, car.input.y);
 	}
 
 	// Two pickups and a trigger of another tag, the nitros and the boost camera; a third pickup once the player's input is off, as after the race.

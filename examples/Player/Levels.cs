@@ -92,7 +92,6 @@ static class Levels
 			box.size = new Vector3(1.2f, 0.8f, 2f);
 			car = c.AddComponent<Car>();
 			car.engineTorqueCurve = new AnimationCurve(new Keyframe(0, 0.6f), new Keyframe(0.5f, 1), new Keyframe(0.9f, 1), new Keyframe(1, 0.2f));
-			car.steerSpeed = 60;
 			car.throttleClip = Clip("Engine Throttle", 2);
 			car.coastClip = Clip("Engine Coast", 2);
 			c.AddComponent<RacerProgress>();
