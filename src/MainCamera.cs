@@ -86,6 +86,7 @@ public class MainCamera : MonoBehaviour {
 		Debug.Log("nonGameCameraNodes:"+this.nonGameCameraNodes.Length);
 		Debug.Log("gameCameraNodes:"+this.gameCameraNodes.Length);
 
+		cameraNodes = new CameraNode[this.gameCameraNodes.Length + this.nonGameCameraNodes.Length];
 		this.gameCameraNodes.CopyTo( cameraNodes, 0 );
 		this.nonGameCameraNodes.CopyTo( cameraNodes, this.gameCameraNodes.Length );
 	}
@@ -304,6 +305,7 @@ public class MainCamera : MonoBehaviour {
 		if(cameraNodes.Length > 0 && Input.GetKeyDown(KeyCode.C)){
 			// During the intro, C starts the play view instead of cycling.
 			if(!startedPlayCam){
+				StopCoroutine("Intro");
 				StartPlayCam();
 			}else{
 				NextNode ();
@@ -314,9 +316,11 @@ public class MainCamera : MonoBehaviour {
 	public void NextNode(){
 		// Stops a running intro so its later steps don't replace this view.
 		StopCoroutine("Intro");
+		// Without a node flagged inlcludeInCycleCams there is nothing to cycle to.
+		if(gameCameraNodes.Length == 0)
+			return;
 		
 		nodeNum = (nodeNum+1)%cameraNodes.Length;
-		// Needs at least one node with inlcludeInCycleCams, or this loop never ends.
 		while(!cameraNodes[nodeNum].inlcludeInCycleCams)
 			nodeNum = (nodeNum+1)%cameraNodes.Length;
 		Debug.Log("next node : "+nodeNum);

@@ -63,6 +63,20 @@ public class CameraTests
 		Engine.Build(() => { Cam.Make("Tail"); PlayerPrefs.SetString("cam", "Side"); Cam.Node("Tail", null, Vector3.zero); Cam.Node("Side", null, Vector3.right * 10); });
 		Engine.Run(1.1f);
 		Assert.Equal("temp cam shakeNode: Side", Cam.Parent());
+
+		// c during the intro keeps the play view; c with no cycle node does nothing.
+		TestScene.Fresh();
+		Engine.Build(() => { Cam.Make("Tail"); Cam.Node("Tail", null, Vector3.zero); for (int i = 1; i <= 4; i++) Cam.Node("Intro Cam Node " + i, null, Vector3.up * i, false); });
+		Engine.Run(1.1f);
+		MainCamera.StartIntro();
+		Engine.Run(1);
+		Tap("c");
+		Engine.Run(13);
+		Assert.Equal("temp cam shakeNode: Tail", Cam.Parent());
+		TestScene.Fresh();
+		Engine.Build(() => { Cam.Make("Intro"); Cam.Node("Intro", null, Vector3.zero, false); });
+		Engine.Run(1.1f);
+		Assert.True(System.Threading.Tasks.Task.Run(() => Tap("c")).Wait(5000));
 	}
 
 	// A node 5 m back and 2 m up on a target facing +z: behind its travel when fast, behind its facing when slow.
