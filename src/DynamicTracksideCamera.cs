@@ -125,7 +125,8 @@ public class DynamicTracksideCamera : MonoBehaviour
             // the first 6 seconds.
             doSlomo = Mathf.Repeat(Time.time,4.0f) < 0.4f && (Camera.main.fieldOfView < 30.0f) && Time.time > startTime + 6.0f;
             
-            float slowTarg = 999;
+            // A step of 0 while paused (timeScale 0) leaves the pause in place.
+            float slowTarg = Time.timeScale > 0.0f ? 999 : 0;
 
             if(doSlomo) {
                 // A step of 999 makes these jumps immediate; fixedDeltaTime shrinks with timeScale

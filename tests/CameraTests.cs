@@ -148,6 +148,13 @@ public class CameraTests
 			else normal += Time.timeScale == 1 && Time.fixedDeltaTime == 0.02f ? 1 : 0;
 		}
 		Assert.True(early == 0 && slow > 100 && normal > 100, early + " " + slow + " " + normal);
+		// A pause (time scale 0) holds; after it the slow motion comes back.
+		Time.timeScale = 0;
+		Engine.Run(1);
+		Assert.Equal(0, Time.timeScale);
+		Time.timeScale = 1;
+		for (int i = 0; i < 300 && Time.timeScale == 1; i++) Engine.Step();
+		Assert.Equal(0.1f, Time.timeScale);
 	}
 
 	[Fact]
