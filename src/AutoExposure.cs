@@ -34,7 +34,7 @@ public class AutoExposure : MonoBehaviour {
 	Rect texRect;
 	float viewBrightness;
 	Camera exposureCam;
-	Transform water ;
+	public Transform water ;
 	public bool underwaterEffects;
 	
 	Vector3 lastPosition;

@@ -214,5 +214,13 @@ public class CameraTests
 		Assert.Equal(0.5f, cc[0].redChannel.Evaluate(0.55f), 1);
 		Assert.Equal(1, cc[1].redChannel.Evaluate(0.55f), 1);
 		Assert.True(v[0].blur > 0.09f && v[1].blur == 0, v[0].blur + " " + v[1].blur);
+		// 5 m under water: tint (0.6, 0.8, 0.8) at half strength, bloom doubled.
+		ae[1].underwaterEffects = true;
+		ae[1].water = new GameObject("Water").transform;
+		ae[1].water.position = Vector3.up * 5;
+		Engine.Step();
+		Assert.Equal(0.3f, cc[1].redChannel.Evaluate(0.55f), 2);
+		Assert.Equal(0.4f, cc[1].blueChannel.Evaluate(0.55f), 2);
+		Assert.True(b[1].bloomIntensity > 3.9f, "" + b[1].bloomIntensity);
 	}
 }
