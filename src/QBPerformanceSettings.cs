@@ -12,7 +12,7 @@ public class QBPerformanceSettings : PerformanceSettings {
 
 	private Camera cam;
 	
-	void Start()
+	void Awake()
 	{
 		currentSetting = MaxSetting;
 		cam = Camera.main;

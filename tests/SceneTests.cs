@@ -7,7 +7,7 @@ using Xunit;
 
 public class SceneTests
 {
-	static QBPerformanceSettings Quality(int saved)
+	static QBPerformanceSettings Quality(int saved, bool performanceFirst = false)
 	{
 		Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", Path.GetTempFileName());
 		if (saved >= 0) PlayerPrefs.SetInt("quality", saved);
@@ -27,8 +27,9 @@ public class SceneTests
 			smoke.AddComponent<ParticleEmitter>();
 			smoke.AddComponent<ParticleRenderer>();
 			GameObject perf = new GameObject("Performance");
+			if (performanceFirst) perf.AddComponent<Performance>().started = true;
 			q = perf.AddComponent<QBPerformanceSettings>();
-			perf.AddComponent<Performance>().started = true;
+			if (!performanceFirst) perf.AddComponent<Performance>().started = true;
 		});
 		Engine.Step();
 		return q;
@@ -101,6 +102,11 @@ public class SceneTests
 		p.adjustDownFpsThreshold = 22;
 		Engine.Run(4.2f);
 		Assert.Equal(5, q.CurrentSetting);
+		// The same start when the controller starts before the settings.
+		TestScene.Fresh();
+		q = Quality(5, true);
+		Assert.Equal(5, q.CurrentSetting);
+		Assert.Equal(Ladder[5], Effects());
 	}
 
 	[Fact]
