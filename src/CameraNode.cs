@@ -203,14 +203,14 @@ public class CameraNode : MonoBehaviour
                 Vector3.Lerp(
                     pivot.position,
                     target.position + new Vector3(0, craneDistance, 0),
-                    Time.deltaTime * movementSpeed
+                    deltaTime * movementSpeed
                     );
 
             pivot.rotation =
                 Quaternion.Slerp(
                     pivot.rotation,
                     targetRotation,
-                    Time.deltaTime * rotationSpeedXY
+                    deltaTime * rotationSpeedXY
                     );
 
             // angle detailsfrom pivot to target
@@ -222,7 +222,7 @@ public class CameraNode : MonoBehaviour
             targetUp = Vector3.Slerp(
                     targetUp,
                     target.up,
-                    Time.deltaTime * rotationSpeedZ
+                    deltaTime * rotationSpeedZ
                     );
 
             // With no dolly the ideal node sits on the pivot, so it aims at a point just ahead of
@@ -239,7 +239,7 @@ public class CameraNode : MonoBehaviour
             ideal.transform.Rotate(tiltAngle, 0f, 0f, Space.Self);
 
             // --------------- SHAKE NODE calculations ---------------
-            swayAccumulator += Time.deltaTime * (swaySpeedBase + (swaySpeedVelocityFactor * currentSpeed));
+            swayAccumulator += deltaTime * (swaySpeedBase + (swaySpeedVelocityFactor * currentSpeed));
             // Offsets of 100, 200 and 400 sample separate stretches of noise so the axes do not
             // move together.
             float swayMoveX = perlin.Noise(swayAccumulator) * swayMoveAmount;
@@ -248,7 +248,7 @@ public class CameraNode : MonoBehaviour
             float swayMovePan = perlin.Noise(swayAccumulator + 400 ) * swayTiltAmount;
 
 
-            judderAccumulator += Time.deltaTime * (judderSpeedBase + (judderSpeedVelocityFactor * currentSpeed));
+            judderAccumulator += deltaTime * (judderSpeedBase + (judderSpeedVelocityFactor * currentSpeed));
             float judderMoveX = perlin.Noise(judderAccumulator);
             // Squaring keeps judder non-negative and suppresses small values: 0.5 becomes 0.25,
             // while 0.1 becomes 0.01.
@@ -266,14 +266,14 @@ public class CameraNode : MonoBehaviour
                 rotationPanY,
                 rotationPan * orbitAngleDelta,
                 ref rotationPanYV,
-                Time.deltaTime * 0.5f
+                deltaTime * 0.5f, Mathf.Infinity, deltaTime
                 );
 
             rotationLeanZ = Mathf.SmoothDamp(
                 rotationLeanZ,
                 rotationLean * orbitAngleDelta,
                 ref rotationLeanZV,
-                Time.deltaTime * 0.5f
+                deltaTime * 0.5f, Mathf.Infinity, deltaTime
                 );
 
             if (leanWithDeviceTilt)
@@ -281,7 +281,7 @@ public class CameraNode : MonoBehaviour
                 Vector3 dir = XInput.acceleration;
                 float tilt = -Mathf.Atan2(-dir.y, -dir.x) * Mathf.Rad2Deg;
 
-                deviceTilt = Mathf.SmoothDamp(deviceTilt, tilt, ref deviceTiltVelocity, .1f);
+                deviceTilt = Mathf.SmoothDamp(deviceTilt, tilt, ref deviceTiltVelocity, .1f, Mathf.Infinity, deltaTime);
                 // The smoothed accelerometer roll is limited to plus or minus 45 degrees.
                 deviceTilt = Mathf.Clamp(deviceTilt, -45f, 45f);
             }

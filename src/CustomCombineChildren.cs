@@ -13,6 +13,7 @@ public class CustomCombineChildren : MonoBehaviour
     public bool generateTriangleStrips = true;
 
     List<GameObject> combinedMeshObjects = new List<GameObject>(); 
+    List<Renderer> hiddenRenderers = new List<Renderer>();
 
     public void UnCombine()
     {
@@ -30,6 +31,7 @@ public class CustomCombineChildren : MonoBehaviour
             {
                 Destroy(go);
             }
+            combinedMeshObjects.Clear();
         }
         else
         {
@@ -37,14 +39,15 @@ public class CustomCombineChildren : MonoBehaviour
             Destroy(renderer); 
         }
 
-        // Enable all mesh renderers
+        // Enable the mesh renderers that Combine hid
         Component[] filters = GetComponentsInChildren(typeof(MeshFilter));
         for (int i = 0; i < filters.Length; i++)
         {
             Renderer curRenderer = filters[i].renderer;
-            if (curRenderer != null && !curRenderer.enabled)
+            if (curRenderer != null && hiddenRenderers.Contains(curRenderer))
                 curRenderer.enabled = true;
         }
+        hiddenRenderers.Clear();
 
         combined = false;
     }
@@ -97,6 +100,7 @@ public class CustomCombineChildren : MonoBehaviour
 
                 // Only renderers that were actually merged are hidden.
                 curRenderer.enabled = false;
+                hiddenRenderers.Add(curRenderer);
             }
         }
 
