@@ -208,7 +208,7 @@ public class GuiItem : MonoBehaviour
 	}
 	void OnEnable ()
 	{
-		if(texture != null)
+		if(texture != null && mode == GUIMode.OrthoMesh)
 		{
 			if(!createdOrthoMesh)
 			{
@@ -232,6 +232,7 @@ public class GuiItem : MonoBehaviour
 		{		
 			orthoMeshObj.renderer.enabled = false;
 			DestroyImmediate(orthoMeshObj);
+			DestroyImmediate(orthoMesh);
 			createdOrthoMesh = false;
 		}
 				
@@ -260,12 +261,7 @@ public class GuiItem : MonoBehaviour
 		Vector3 scale = new Vector3(scaleX,scaleY,1);
 		
 		Matrix4x4 m1 = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, scale);
-		Matrix4x4 m2 = Matrix4x4.TRS(new Vector3(-pos.x,-pos.y,0), Quaternion.identity, Vector3.one);
 		Matrix4x4 m3 = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(0,0,angle), Vector3.one);
-		Matrix4x4 m4 = Matrix4x4.TRS(new Vector3(pos.x,pos.y,0), Quaternion.identity, Vector3.one);
-		// Flips about the origin first, then rotates by angle about the item's own position: move
-		// to origin, rotate, move back.
-		matrix = m4*m3*m2*m1;
 
 		transform.localRotation = Quaternion.Euler(0,0,-angle);
 		
@@ -343,8 +339,6 @@ public class GuiItem : MonoBehaviour
 			
 		}
 		
-		pos = Vector3.Scale(pos, scale);
-		
 		spriteRect = new Rect(pos.x,pos.y,ss.x,ss.y);
 		
 		pivot = new Vector2(0, 0);
@@ -356,6 +350,12 @@ public class GuiItem : MonoBehaviour
 		
 		pivot.x = spriteRect.xMin+(spriteRect.width*0.5f);
 		pivot.y = spriteRect.yMin+(spriteRect.height*0.5f);
+		
+		Matrix4x4 m2 = Matrix4x4.TRS(new Vector3(-pivot.x,-pivot.y,0), Quaternion.identity, Vector3.one);
+		Matrix4x4 m4 = Matrix4x4.TRS(new Vector3(pivot.x,pivot.y,0), Quaternion.identity, Vector3.one);
+		// Flips, then rotates by angle, about the drawn rect's centre: move it to the origin,
+		// flip, rotate, move back.
+		matrix = m4*m3*m1*m2;
 				
 		if(orthoMesh != null && orthoCam != null)
 		{
@@ -396,6 +396,8 @@ public class GuiItem : MonoBehaviour
 			orthoMesh.vertices = verts;
 			orthoMesh.RecalculateBounds();
 			orthoMeshObj.GetComponent<MeshFilter>().mesh = orthoMesh;
+			if(texture != null)
+				orthoMeshObj.renderer.material = GetOrthoMaterial(texture);
 		}
 		
 		lastScreenSize = new Vector2(Screen.width, Screen.height);
@@ -428,7 +430,7 @@ public class GuiItem : MonoBehaviour
 		Matrix4x4 oldMatrix = GUI.matrix;
 		GUI.matrix = matrix;
 		
-		if(texture != null)
+		if(texture != null && mode == GUIMode.OnGUI)
 			GUI.DrawTexture(rect, texture);
 		
 		if(text != null)

@@ -16,7 +16,7 @@ public class GuiTests
 
 	static Texture2D Tex(string name) { return new Texture2D(64, 64) { name = name }; }
 
-	static GuiItem Item(string name, float x, float y, TextAnchor anchor, Texture2D tex = null)
+	static GuiItem Item(string name, float x, float y, TextAnchor anchor, Texture2D tex = null, GuiItem.GUIMode mode = GuiItem.GUIMode.OnGUI)
 	{
 		GuiItem g = null;
 		Engine.Build(() =>
@@ -25,6 +25,7 @@ public class GuiTests
 			g.transform.position = new Vector3(x, y, 0);
 			g.size = new Vector2(128, 64);
 			g.texture = tex;
+			g.mode = mode;
 			g.text = name;
 			g.orthoMaterialSource = new Material();
 			g.style = new GUIStyle { alignment = anchor };
@@ -37,6 +38,8 @@ public class GuiTests
 		Assert.Equal(new[] { want.x, want.y, want.width, want.height }, new[] { got.x, got.y, got.width, got.height }, (a, b) => Math.Abs(a - b) < 0.01f);
 	}
 
+	static GameObject Quad(GuiItem g) { return GameObject.Find(g.name + " ortho mesh obj"); }
+
 	static float Alpha(GuiItem g) { return g.style.normal.textColor.a; }
 
 	[Fact]
@@ -45,8 +48,10 @@ public class GuiTests
 		TestScene.Fresh();
 		GuiItem.originalScreenSize = new Vector2();
 		ProjectMetadata.Clear();
-		GuiItem low = Item("low", 100, 100, TextAnchor.LowerLeft), mid = Item("mid", 512, 384, TextAnchor.MiddleCenter);
-		GuiItem up = Item("up", 900, 700, TextAnchor.UpperRight);
+		GuiItem low = Item("low", 100, 100, TextAnchor.LowerLeft), mid = Item("mid", 512, 384, TextAnchor.MiddleCenter, Tex("mid"));
+		GuiItem up = Item("up", 900, 700, TextAnchor.UpperRight), flip = Item("flip", 100, 100, TextAnchor.LowerLeft, Tex("flip"), GuiItem.GUIMode.OrthoMesh);
+		flip.flipH = true;
+		mid.angle = 30;
 		try
 		{
 			Engine.Step();
@@ -61,6 +66,16 @@ public class GuiTests
 			Near(new Rect(870, 495, 180, 90), mid.spriteRect);
 			Near(new Rect(1920 - 124 * s - 90, 1080 - 68 * s - 45, 180, 90), up.spriteRect);
 			Near(mid.spriteRect, GUI.Record.Find(r => r.text == "mid").rect);
+			// Each item is drawn once, by OnGUI or by its ortho quad; flipped, the quad still covers the item's rect.
+			Assert.Null(Quad(mid));
+			Assert.Contains(GUI.Record, r => r.texture == "mid");
+			Assert.DoesNotContain(GUI.Record, r => r.texture == "flip");
+			Near(low.spriteRect, flip.spriteRect);
+			Vector3[] v = Quad(flip).GetComponent<MeshFilter>().sharedMesh.vertices;
+			Near(flip.spriteRect, new Rect(v[0].x, v[0].y, v[3].x - v[0].x, v[3].y - v[0].y));
+			// The angle turns the item about the centre of the rect it is drawn in.
+			Vector3 c = new Vector3(870 + 90, 495 + 45, 0), turned = GUI.Record.Find(r => r.texture == "mid").matrix.MultiplyPoint(c);
+			Assert.True((turned - c).magnitude < 0.01f);
 		}
 		finally { Screen.width = 1024; Screen.height = 768; }
 	}
@@ -71,7 +86,7 @@ public class GuiTests
 		TestScene.Fresh();
 		GuiItem.useRealMouse = true;
 		Recv target = new GameObject("target").AddComponent<Recv>();
-		GuiItem g = Item("button", 200, 200, TextAnchor.LowerLeft, Tex("normal"));
+		GuiItem g = Item("button", 200, 200, TextAnchor.LowerLeft, Tex("normal"), GuiItem.GUIMode.OrthoMesh);
 		g.extraTextures = new[] { new NamedTexture { name = "Rollover", texture = Tex("over") }, new NamedTexture { name = "alt", texture = Tex("alt") } };
 		var kinds = new[] { MouseAction.Enter, MouseAction.Over, MouseAction.Down, MouseAction.Up, MouseAction.Exit };
 		g.actions = Array.ConvertAll(kinds, k => new GuiAction { onMouse = k, target = target.gameObject, function = "Hit", value = k.ToString() });
@@ -81,6 +96,7 @@ public class GuiTests
 		Input.SetMouse(new Vector2(200, 200));
 		Engine.Step();
 		Assert.Equal("over", g.texture.name);
+		Assert.Equal("over", Quad(g).renderer.sharedMaterial.mainTexture.name);
 		Input.SetMouseButton(0, true);
 		Engine.Step();
 		Input.SetMouseButton(0, false);
@@ -90,6 +106,7 @@ public class GuiTests
 		Engine.Step();
 		Assert.Equal("Enter Over Over Down Over Up Exit", string.Join(" ", target.got));
 		Assert.Equal("alt", g.texture.name);
+		Assert.Equal("alt", Quad(g).renderer.sharedMaterial.mainTexture.name);
 	}
 
 	[Fact]

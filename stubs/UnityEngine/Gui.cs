@@ -35,6 +35,7 @@ namespace UnityEngine
 			public Rect rect;
 			public Color color;
 			public int depth;
+			public Matrix4x4 matrix;
 		}
 
 		public static Color color = Color.white;
@@ -60,7 +61,7 @@ namespace UnityEngine
 		static void Add(string kind, string text, Texture tex, Rect rect, Color c)
 		{
 			if (drawing == null) drawing = new List<DrawRecord>();
-			drawing.Add(new DrawRecord { kind = kind, text = text, texture = tex == null ? null : tex.name, rect = rect, color = c, depth = depth });
+			drawing.Add(new DrawRecord { kind = kind, text = text, texture = tex == null ? null : tex.name, rect = rect, color = c, depth = depth, matrix = matrix });
 		}
 
 		public static void DrawTexture(Rect position, Texture image) { if (image != null) Add("texture", null, image, position, color); }
