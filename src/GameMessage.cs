@@ -70,6 +70,8 @@ public class GameMessage : MonoBehaviour {
 			messageGui.style.normal.textColor = normalCol;
 			yield return null;
 		}
+		normalCol.a = 1;
+		messageGui.style.normal.textColor = normalCol;
 		
 		yield return new WaitForSeconds(waitTime);
 		

@@ -48,6 +48,7 @@ public class LinkedSpriteManager : SpriteManager {
 				tempSprite = (Sprite)playingAnimations[i];
 				if(!tempSprite.StepAnim(animTimeElapsed)) {
 					playingAnimations.Remove(tempSprite);
+					i--;
 				}
 			}
 			uvsChanged = true;

@@ -118,6 +118,8 @@ public class Messages : MonoBehaviour
 			messageGui.style.normal.textColor = normalCol;
 			yield return null;
 		}
+		normalCol.a = 1f;
+		messageGui.style.normal.textColor = normalCol;
 		
 		yield return new WaitForSeconds(waitTime);
 		
