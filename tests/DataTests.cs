@@ -17,14 +17,15 @@ public class DataTests
 	[Fact]
 	public void Json_DecodesValuesEscapesAndNumbers_AndEncodesBack()
 	{
-		var o = (Hashtable)json.JParser.decode(" {\"a\" : [true, false, null, {}, []], \"s\":\"q\\\"b\\\\s\\/n\\nt\\tu\\u0041\", \"n\":[0, -12, 1.5, -0.5e2, 2E+2, 3e-1]} ");
+		var o = (Hashtable)json.JParser.decode(" {\"a\" : [true, false, null, {}, []], \"s\":\"q\\\"b\\\\s\\/n\\nt\\tu\\u0041\\uD83D\\uDE00\", \"n\":[0, -12, 1.5, -0.5e2, 2E+2, 3e-1]} ");
 		Assert.Equal(new object[] { true, false, null, 0, 0 }, ((ArrayList)o["a"]).Cast<object>().Select(v => v is ICollection c ? c.Count : v));
-		Assert.Equal("q\"b\\s/n\nt\tuA", o["s"]);
+		Assert.Equal("q\"b\\s/n\nt\tuA\U0001F600", o["s"]);
 		Assert.Equal(new object[] { 0f, -12f, 1.5f, -50f, 200f, 0.3f }, ((ArrayList)o["n"]).ToArray());
-		var src = new Hashtable { { "s", "a\"b\\\n\u00e9" }, { "l", new ArrayList { 2.5f, 3, true, null } } };
+		var src = new Hashtable { { "s", "a\"b\\\n\u00e9" }, { "l", new ArrayList { 2.5f, 3, true, null } }, { "h", new Hashtable { { "k\"\\\n", 4 } } } };
 		var back = (Hashtable)json.JParser.decode(json.JParser.encode(src));
 		Assert.Equal(src["s"], back["s"]);
 		Assert.Equal(new object[] { 2.5f, 3f, true, null }, ((ArrayList)back["l"]).ToArray());
+		Assert.Equal(4f, ((Hashtable)back["h"])["k\"\\\n"]);
 	}
 
 	[Fact]
@@ -36,6 +37,7 @@ public class DataTests
 			{ "[1 2]", "Expecting ] or ," }, { "-x", "Number must start with a digit" }, { "01", "A digit cannot immediately follow 0" },
 			{ "1.x", "A digit must immediately follow the decimal point" }, { "1ex", "Scientific notation number needs exponent value" },
 			{ "{1:2}", "Expecting key" }, { "{\"a\":1 \"b\":2}", "Expecting } or ," }, { "\"abc", "String termination error" },
+			{ "[", "Unexpected end" }, { "[1,", "Unexpected end" },
 		};
 		foreach (var c in cases)
 			Assert.Contains(c.Value, Assert.Throws<Exception>(() => json.JParser.decode(c.Key)).Message);

@@ -47,7 +47,7 @@ namespace json {
 				string dKey = num.Key.ToString();
 				object dValue = num.Value;
 				
-				encodeStr = encodeStr + "\"" + dKey + "\":" + serializer.scanObject(dValue);
+				encodeStr = encodeStr + serializer.scanObject(dKey) + ":" + serializer.scanObject(dValue);
 				jFirstEntry = false;
 			}
 			

@@ -87,7 +87,7 @@ namespace json {
 				
 				string dKey = num.Key.ToString();
 				object dValue = num.Value;
-				encodeStr = encodeStr + "\"" + dKey + "\":" + scanObject(dValue);
+				encodeStr = encodeStr + serializeString(dKey) + ":" + scanObject(dValue);
 
 				jFirstEntry = false;
 			}

@@ -55,13 +55,17 @@ namespace json {
 					nextChar();
 					return tok = JToken.TOKEN_CURLY_CLOSE;
 				case "[":
-					nextChar();
+					if (!nextChar()) {
+						throw JError.createError(jString, jIndex, "Unexpected end of input");
+					}
 					return tok = JToken.TOKEN_SQUARE_OPEN;
 				case "]":
 					nextChar();
 					return tok = JToken.TOKEN_SQUARE_CLOSE;
 				case ",":
-					nextChar();
+					if (!nextChar()) {
+						throw JError.createError(jString, jIndex, "Unexpected end of input");
+					}
 					return tok = JToken.TOKEN_COMMA;
 				// The opening quote is not consumed by nextChar. jIndex already points at the
 				// first content character, where parseString starts.
@@ -377,6 +381,10 @@ namespace json {
 						case "u":
 							string uString = source.Substring(startIndex, 4);
 							uint uInt = uint.Parse(uString, NumberStyles.HexNumber);
+							if (char.IsHighSurrogate((char)uInt) && startIndex + 10 <= strLength && source.Substring(startIndex + 4, 2).ToLower() == "\\u") {
+								uInt = (uint)char.ConvertToUtf32((char)uInt, (char)uint.Parse(source.Substring(startIndex + 6, 4), NumberStyles.HexNumber));
+								startIndex += 6;
+							}
 							str += char.ConvertFromUtf32((int)(uInt));
 							startIndex += 4;
 							continue;
