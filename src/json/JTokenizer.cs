@@ -381,11 +381,9 @@ namespace json {
 						case "u":
 							string uString = source.Substring(startIndex, 4);
 							uint uInt = uint.Parse(uString, NumberStyles.HexNumber);
-							if (char.IsHighSurrogate((char)uInt) && startIndex + 10 <= strLength && source.Substring(startIndex + 4, 2).ToLower() == "\\u") {
-								uInt = (uint)char.ConvertToUtf32((char)uInt, (char)uint.Parse(source.Substring(startIndex + 6, 4), NumberStyles.HexNumber));
-								startIndex += 6;
-							}
-							str += char.ConvertFromUtf32((int)(uInt));
+							// One UTF-16 unit; a pair of escapes for a character beyond the basic plane adds
+							// both of its surrogates.
+							str += (char)uInt;
 							startIndex += 4;
 							continue;
 						default:
