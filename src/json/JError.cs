@@ -25,7 +25,7 @@ namespace json {
 			problemArea = jString.Substring(startIndex, (endIndex - startIndex));
 			
 			Exception err = new Exception("An error occurred while parsing index := " + jIndex + " , problem area := " + problemArea + " , description := " + description);
-			err.Source = "Jswoof Parsing Error";
+			err.Source = "JSON Parsing Error";
 			return err;
 		}
 		

@@ -31,21 +31,21 @@ namespace json {
 			}
 			
 			if (!(jObj is Hashtable)) {
-				throw JError.createSimpleError("Jswoof Encoding Error", "The first element must be either a hashtable or array");
+				throw JError.createSimpleError("JSON Encoding Error", "The first element must be either a hashtable or array");
 			}
 			
 			encodeStr = "{";
 			
 			Hashtable asoObject = (Hashtable)jObj;
-			IDictionaryEnumerator num = asoObject.GetEnumerator();
+			IDictionaryEnumerator entries = asoObject.GetEnumerator();
 			
-			while (num.MoveNext()) {
+			while (entries.MoveNext()) {
 				if (!jFirstEntry) {
 					encodeStr += ",";
 				}
 				
-				string dKey = num.Key.ToString();
-				object dValue = num.Value;
+				string dKey = entries.Key.ToString();
+				object dValue = entries.Value;
 				
 				encodeStr = encodeStr + serializer.scanObject(dKey) + ":" + serializer.scanObject(dValue);
 				jFirstEntry = false;

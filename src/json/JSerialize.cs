@@ -41,7 +41,7 @@ namespace json {
 				return "null";
 			}
 
-			throw JError.createSimpleError("Jswoof Encoding Error", "Unknown object type encountered: " + obj.GetType());
+			throw JError.createSimpleError("JSON Encoding Error", "Unknown object type encountered: " + obj.GetType());
 		}
 		
 		private string serializeArray(ArrayList arrayObj) {
@@ -79,14 +79,14 @@ namespace json {
 			bool jFirstEntry = true;
 			string encodeStr = "{";
 			
-			IDictionaryEnumerator num = objectObj.GetEnumerator();
-			while (num.MoveNext()) {
+			IDictionaryEnumerator entries = objectObj.GetEnumerator();
+			while (entries.MoveNext()) {
 				if (!jFirstEntry) {
 					encodeStr += ",";
 				}
 				
-				string dKey = num.Key.ToString();
-				object dValue = num.Value;
+				string dKey = entries.Key.ToString();
+				object dValue = entries.Value;
 				encodeStr = encodeStr + serializeString(dKey) + ":" + scanObject(dValue);
 
 				jFirstEntry = false;
@@ -122,7 +122,7 @@ namespace json {
 				else if (chars[0] >= 32 && chars[0] <= 126)
 					encodeStr += s;
 				else
-					encodeStr = encodeStr + "\\u" + Convert.ToString(Convert.ToString((int)chars[0], 16).PadLeft(4, '0'));					
+					encodeStr = encodeStr + "\\u" + Convert.ToString((int)chars[0], 16).PadLeft(4, '0');					
 			}
 
 			 return encodeStr + "\"";

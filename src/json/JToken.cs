@@ -1,6 +1,6 @@
 namespace json {
 	/// <summary>
-	/// Token kinds as distinct powers of two. Shown code only compares them for equality.
+	/// Token kinds as distinct powers of two. The parser only compares them for equality.
 	/// </summary>
 	public class JToken {
 		public const int TOKEN_COLON = 32;

@@ -26,8 +26,8 @@ namespace json {
 		}
 
 		private bool isDigit() {
-			int otmp = Convert.ToChar(ch);
-			return otmp >= Convert.ToChar("0") && otmp <= Convert.ToChar("9");
+			char c = Convert.ToChar(ch);
+			return c >= '0' && c <= '9';
 		}
 
 		/// <summary>
@@ -39,7 +39,7 @@ namespace json {
 				this.ch = this.jString.Substring(jIndex++, 1);
 				return true;
 			} catch (ArgumentOutOfRangeException err) {
-				err.Source = "JSwoof";
+				err.Source = "JSON";
 				return false;
 			}
 		}
@@ -245,38 +245,38 @@ namespace json {
 
 		private string parseString() {
 			string str;
-			int targtChrIndex = jIndex;
+			int targetCharIndex = jIndex;
 			int escapeCharCount;
 			
 			while (true) {
 				while (true) {
 					// A quote ends the string only if an even number of backslashes precede it.
 					// For example, \" continues the string, while \\" ends it.
-					targtChrIndex = jString.IndexOf("\"", targtChrIndex);
-					if (targtChrIndex >= 0) {
+					targetCharIndex = jString.IndexOf("\"", targetCharIndex);
+					if (targetCharIndex >= 0) {
 						escapeCharCount = 0;
 						
-						for (int testIndex = targtChrIndex - 1; jString.Substring(testIndex, 1) == "\\"; testIndex--) {
+						for (int testIndex = targetCharIndex - 1; jString.Substring(testIndex, 1) == "\\"; testIndex--) {
 							escapeCharCount++;
 						}
 						
 						if ((escapeCharCount & 1) == 0) {
 							break;
 						}
-						targtChrIndex++;
+						targetCharIndex++;
 					} else {
 						throw JError.createError(jString, jIndex, "String termination error");
 					}
 				}
 				
 				// The raw text is unescaped only when it contains a backslash.
-				str = jString.Substring(jIndex, targtChrIndex - jIndex);
+				str = jString.Substring(jIndex, targetCharIndex - jIndex);
 				if (this.hasEscapes(str)) {
 					str = this.unescapeString(str);
 				}
 				
 				// Moves past the closing quote and loads the character after it.
-				jIndex = targtChrIndex + 1;
+				jIndex = targetCharIndex + 1;
 				nextChar();
 				return (str);
 			}
@@ -340,12 +340,12 @@ namespace json {
 			
 			while (startIndex < strLength)
 			{
-				int targtChrIndex = source.IndexOf("\\", startIndex);
-				if (targtChrIndex > -1)
+				int targetCharIndex = source.IndexOf("\\", startIndex);
+				if (targetCharIndex > -1)
 				{
-					str = str + source.Substring(startIndex, (targtChrIndex - startIndex));
-					startIndex = targtChrIndex + 2;
-					string ch = source.Substring(targtChrIndex + 1, 1);
+					str = str + source.Substring(startIndex, (targetCharIndex - startIndex));
+					startIndex = targetCharIndex + 2;
+					string ch = source.Substring(targetCharIndex + 1, 1);
 					switch (ch.ToLower())
 					{
 						case "\"":
