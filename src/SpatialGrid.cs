@@ -115,9 +115,9 @@ public class SpatialGrid< T > {
 		Dictionary<T,Vector3> items = new Dictionary<T, Vector3>(list);
 		
 		// cells already searched
-		List<Dictionary<T,Vector3>> outsideBoundsList = new List< Dictionary<T,Vector3>> ();
+		List<Dictionary<T,Vector3>> searchedCells = new List< Dictionary<T,Vector3>> ();
 		// Tracks visited cells by dictionary reference.
-		outsideBoundsList.Add(list);
+		searchedCells.Add(list);
 		
 		
 		if ( items.Count == 0 ){
@@ -129,7 +129,7 @@ public class SpatialGrid< T > {
 			
 			// continue while the radius is below 100, unsearched cells remain
 			// and no items were found
-			while(searchRadius < 100 && outsideBoundsList.Count < numCells &&items.Count == 0){
+			while(searchRadius < 100 && searchedCells.Count < numCells &&items.Count == 0){
 				searchRadius++;
 				// reset counts
 				int itemCount = 0;
@@ -141,13 +141,13 @@ public class SpatialGrid< T > {
 				for (int z = 0; z < divisions.z; z++ ) {
 					// find how far away each cell is
 					Vector3 offset = new Vector3(startCell.x-x,startCell.y-y,startCell.z-z);
-					float num = offset.magnitude;
+					float cellDistance = offset.magnitude;
 					//check they arent too far away
-					if ( num <= searchRadius ){
+					if ( cellDistance <= searchRadius ){
 						Dictionary<T,Vector3> cellItems =contents [x,y,z];
 						// if this cell hasnt been searched yet
-						if (!outsideBoundsList.Contains(cellItems)){
-							outsideBoundsList.Add(cellItems);
+						if (!searchedCells.Contains(cellItems)){
+							searchedCells.Add(cellItems);
 							cellcount ++;
 							
 							// add the items in that cell to the candidate items
@@ -171,16 +171,16 @@ public class SpatialGrid< T > {
 		Vector3 local = transform.InverseTransformPoint(worldPos);
 		
 		// the smallest distance so far
-		float smallestSqrMagnitude = float.PositiveInfinity;
+		float smallestMagnitude = float.PositiveInfinity;
 		T winner = default(T);
 		
 		
 		foreach ( KeyValuePair< T, Vector3> kvp in items ){
 			Vector3 dif= kvp.Value - local; 
 			float itemMagnitude = dif.magnitude;
-			// Compares plain distances despite the variable name; the first item wins ties.
-			if ( itemMagnitude < smallestSqrMagnitude ){
-				smallestSqrMagnitude = itemMagnitude;
+			// The first item wins ties.
+			if ( itemMagnitude < smallestMagnitude ){
+				smallestMagnitude = itemMagnitude;
 				// this is the winner so far..
 				winner = kvp.Key;
 			}
@@ -230,8 +230,8 @@ public class SpatialGrid< T > {
 						Color col = new Color(Random.value,Random.value,Random.value);
 						foreach ( KeyValuePair<T,Vector3> kvp in items){
 							Vector3 loc = kvp.Value;
-							Vector3 piz = transform.TransformPoint(loc);
-							DebugX.DrawMarker(piz,col,0.01f);
+							Vector3 itemWorld = transform.TransformPoint(loc);
+							DebugX.DrawMarker(itemWorld,col,0.01f);
 						}
 					}
 					
