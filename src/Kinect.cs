@@ -108,8 +108,6 @@ public class Kinect : MonoBehaviour {
 			System.Collections.ArrayList joints = (System.Collections.ArrayList)jsonSkeletonData["Joints"];
 			Cloned.Kinect.Nui.JointsCollection jc = new Cloned.Kinect.Nui.JointsCollection();
 
-			skeletonData.UserIndex = System.Convert.ToInt32(jsonSkeletonData["UserIndex"]);
-
 			foreach (Hashtable jComp in joints)
 			{
 				Cloned.Kinect.Nui.Joint j = new Cloned.Kinect.Nui.Joint();

@@ -5,7 +5,7 @@ public class KinectLimbSegment : MonoBehaviour {
 	public Transform startJoint;
 	public Transform endJoint;
 	/// <summary>
-	/// Among the shown scripts, nothing reads this value.
+	/// Nothing in the game reads this value.
 	/// </summary>
 	public float fixedLength;
 	public bool solid;

@@ -98,7 +98,7 @@ public class KinectSkeleton : MonoBehaviour {
 	void Awake()
 	{
 		// Create skeletal hierarchy
-		gameObject.layer = (int)layer;
+		gameObject.layer = layer;
 
 		// Body Centre gives the body-relative frame that lean, hand coordinates and steering are
 		// measured in.
@@ -280,7 +280,7 @@ public class KinectSkeleton : MonoBehaviour {
 		{
 			// W is scaled by 1 so only the three axes take the skeleton scale; the Vector4 is then
 			// narrowed to a Vector3.
-			jointPositions[(int)kinectJoint.ID] = ((Vector4.Scale(kinectJoint.Position, new Vector4(scale.x, scale.y, scale.z, 1))));
+			jointPositions[(int)kinectJoint.ID] = Vector4.Scale(kinectJoint.Position, new Vector4(scale.x, scale.y, scale.z, 1));
 		}
 
 		// Height is the vertical span of all joints, including any absent from this frame, which
@@ -380,10 +380,10 @@ public class KinectSkeleton : MonoBehaviour {
 	
 	void UpdateLimbSegments()
 	{
-		bool iccie = true;
-		while (iccie)
+		bool repeat = true;
+		while (repeat)
 		{
-			iccie = false;
+			repeat = false;
 			foreach (KinectLimbSegment limbSegment in limbSegments)
 			{
 				Transform j0 = limbSegment.startJoint;
