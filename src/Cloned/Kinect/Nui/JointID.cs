@@ -6,102 +6,102 @@ namespace Cloned.Kinect.Nui
     public enum JointID
     {
         /// <summary>
-        /// Tracked joint: ator: 0
+        /// Tracked joint 0
         /// </summary>
         HipCenter,
 
         /// <summary>
-        /// Tracked joint: ator: 1
+        /// Tracked joint 1
         /// </summary>
         Spine,
 
         /// <summary>
-        /// Tracked joint: ator: 2
+        /// Tracked joint 2
         /// </summary>
         ShoulderCenters,
 
         /// <summary>
-        /// Tracked joint: ator: 3
+        /// Tracked joint 3
         /// </summary>
         Head,
 
         /// <summary>
-        /// Tracked joint: ator: 4
+        /// Tracked joint 4
         /// </summary>
         ShoulderLeft,
 
         /// <summary>
-        /// Tracked joint: ator: 5
+        /// Tracked joint 5
         /// </summary>
         ElbowLeft,
 
         /// <summary>
-        /// Tracked joint: ator: 6
+        /// Tracked joint 6
         /// </summary>
         WristLeft,
 
         /// <summary>
-        /// Tracked joint: ator: 7
+        /// Tracked joint 7
         /// </summary>
         HandLeft,
 
         /// <summary>
-        /// Tracked joint: ator: 8
+        /// Tracked joint 8
         /// </summary>
         ShoulderRight,
 
         /// <summary>
-        /// Tracked joint: ator: 9
+        /// Tracked joint 9
         /// </summary>
         ElbowRight,
 
         /// <summary>
-        /// Tracked joint: ator: 10
+        /// Tracked joint 10
         /// </summary>
         WristRight,
 
         /// <summary>
-        /// Tracked joint: ator: 11
+        /// Tracked joint 11
         /// </summary>
         HandRight,
 
         /// <summary>
-        /// Tracked joint: ator: 12
+        /// Tracked joint 12
         /// </summary>
         HipLeft,
 
         /// <summary>
-        /// Tracked joint: ator: 13
+        /// Tracked joint 13
         /// </summary>
         KneeLeft,
 
         /// <summary>
-        /// Tracked joint: ator: 14
+        /// Tracked joint 14
         /// </summary>
         AnkleLeft,
 
         /// <summary>
-        /// Tracked joint: ator: 15
+        /// Tracked joint 15
         /// </summary>
         FootLeft,
 
         /// <summary>
-        /// Tracked joint: ator: 16
+        /// Tracked joint 16
         /// </summary>
         HipRight,
 
         /// <summary>
-        /// Tracked joint: ator: 17
+        /// Tracked joint 17
         /// </summary>
         KneeRight,
 
         /// <summary>
-        /// Tracked joint: ator: 18
+        /// Tracked joint 18
         /// </summary>
         AnkleRight,
 
         /// <summary>
-        /// Tracked joint: ator: 19
+        /// Tracked joint 19
         /// </summary>
         FootRight,
 
