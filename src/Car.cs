@@ -136,7 +136,7 @@ public class Car : MonoBehaviour
         onGround = false;
         
         foreach(Wheel wheel in driveWheels) {
-            avgDriveRPM += (float)wheel.rpm;
+            avgDriveRPM += wheel.rpm;
             
             if(wheel.onGround) {
                 onGround = true;

@@ -98,8 +98,8 @@ public class DynamicTracksideCamera : MonoBehaviour
         }
         
         // Each cut gives the exposure curve a random colour cast in its shadows.
-        Camera.main.GetComponent<AutoExposure>().lowColorValues = aeCol*0.2f + Color.white*0.2f;;
-        Camera.main.GetComponent<AutoExposure>().highColorValues = Color.white*0.8f;;
+        Camera.main.GetComponent<AutoExposure>().lowColorValues = aeCol*0.2f + Color.white*0.2f;
+        Camera.main.GetComponent<AutoExposure>().highColorValues = Color.white*0.8f;
         
         cam.SetNode(name, 0.1f);
         

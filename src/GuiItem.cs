@@ -272,8 +272,8 @@ public class GuiItem : MonoBehaviour
 		
 		if(scaleWithResize)
 		{
-			scaleValX = ((float)Screen.width/originalScreenSize.x);
-			scaleValY = ((float)Screen.height/originalScreenSize.y);
+			scaleValX = Screen.width/originalScreenSize.x;
+			scaleValY = Screen.height/originalScreenSize.y;
 			
 			if(preserveAspect)
 			{

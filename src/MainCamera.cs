@@ -178,7 +178,6 @@ public class MainCamera : MonoBehaviour {
 
 		int node1num = GetNodeNum(node1);
 		previous = cameraNodes[node1num];
-		CameraNode previousNode = previous.GetComponent<CameraNode>();
 		target = previous;
 		transform.position = previous.transform.position;
 		transform.rotation = previous.transform.rotation;

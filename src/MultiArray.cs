@@ -65,6 +65,6 @@ public int ComputePos(int[] coords) {
 			}
 			dims = dims + dimensions[i].ToString();
 		}
-		return string.Format ("[MultiArray "+typeof(T)+" "+dims+"]", new object[0]);
+		return "[MultiArray "+typeof(T)+" "+dims+"]";
 	}
 }

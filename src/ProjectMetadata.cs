@@ -17,8 +17,8 @@ public class ProjectMetadata
 	{
 		if (data == null)
 		{
-			TextAsset ass = (TextAsset)Resources.Load("ProjectMetadata");
-			data = (Hashtable)json.JParser.decode(ass.text);
+			TextAsset asset = (TextAsset)Resources.Load("ProjectMetadata");
+			data = (Hashtable)json.JParser.decode(asset.text);
 		}
 		return data[key];
 	}
