@@ -145,18 +145,15 @@ public class AutoExposure : MonoBehaviour {
 		// Slope of the straight line between the two keys, so each channel curve stays linear.
 		var slopeValue = 1f / ( lightBound - darkBound);
 		
-		var r = lowColorValues.r;
-		var key1 = new Keyframe (darkBound,r ,slopeValue ,slopeValue );
+		var key1 = new Keyframe (darkBound,lowColorValues.r ,slopeValue ,slopeValue );
 		var key2 = new Keyframe ( lightBound, highColorValues.r * eColor.r,slopeValue ,slopeValue);
 		var cr = new AnimationCurve ( key1,key2 );
 		
-		r = lowColorValues.g;
-		var key3 = new Keyframe (darkBound,r ,slopeValue ,slopeValue );
+		var key3 = new Keyframe (darkBound,lowColorValues.g ,slopeValue ,slopeValue );
 		var key4 = new Keyframe ( lightBound, highColorValues.g * eColor.g,slopeValue ,slopeValue);
 		var cg = new AnimationCurve ( key3,key4 );
 				
-		r = lowColorValues.b;
-		var key5 = new Keyframe (darkBound,r ,slopeValue ,slopeValue );
+		var key5 = new Keyframe (darkBound,lowColorValues.b ,slopeValue ,slopeValue );
 		var key6 = new Keyframe ( lightBound, highColorValues.b * eColor.b,slopeValue ,slopeValue);
 		var cb = new AnimationCurve ( key5,key6 );
 		
@@ -165,7 +162,7 @@ public class AutoExposure : MonoBehaviour {
 		colorCorrection.redChannel = cr;
 		colorCorrection.UpdateParameters();
 		
-		var underFactor = underWater ? (2) : (1);
+		var underFactor = underWater ? 2 : 1;
 		
 		bloom .bloomIntensity = Mathf.Lerp ( 2f, 1f, exposure)*underFactor*bloomAmount;
 		bloom .sepBlurSpread =Mathf.Lerp(2f, 1f, exposure)*underFactor*bloomAmount;
