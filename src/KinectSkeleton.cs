@@ -580,17 +580,17 @@ public class KinectSkeleton : MonoBehaviour {
 		{
 			if (leftHandStill || rightHandStill)
 			{
-				Vector3 ahc = SimpleHandCoords(SkeletonSide.Right);
+				Vector3 hrc = SimpleHandCoords(SkeletonSide.Right);
 				Vector3 hlc = SimpleHandCoords(SkeletonSide.Left);
 
 				// Right is chosen when the right hand is at least raised, the left hand lowered
 				// and the right hand reaching forward; if both tests pass, the later Left
 				// assignment wins.
-				if (leftHandStill && ahc.y > -0.6F && hlc.y < -0.5F && ahc.z > 0)
+				if (leftHandStill && hrc.y > -0.6F && hlc.y < -0.5F && hrc.z > 0)
 				{
 					side = SkeletonSide.Right;
 				}
-				if (rightHandStill && hlc.y > -0.6F && ahc.y < -0.5F && hlc.z > 0)
+				if (rightHandStill && hlc.y > -0.6F && hrc.y < -0.5F && hlc.z > 0)
 				{
 					side = SkeletonSide.Left;
 				}

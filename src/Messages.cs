@@ -21,9 +21,9 @@ public class Messages : MonoBehaviour
 	public static void SetAll(System.Collections.Hashtable messagesHashtable)
 	{
 		
-		foreach(DictionaryEntry ht in messagesHashtable)
+		foreach(DictionaryEntry entry in messagesHashtable)
 		{
-			messages.Add((string)ht.Key, (string)ht.Value);
+			messages.Add((string)entry.Key, (string)entry.Value);
 			DebugX.Log("Set "+messages.Count+" messages");
 		}
 		
